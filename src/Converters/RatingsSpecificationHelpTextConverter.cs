@@ -1,0 +1,39 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace MarketingMobileApp.Converters
+{
+    public class RatingsSpecificationHelpTextConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            //   Note that we're pulling the item from either the value, or the parameter. This is partly because this converter is used in XAML as an x:Static
+            //   item, and x:Static items can only accept a single value that can be converted into a string. Because we want to be able to use two name, we
+            //   have to pull whatever item is valid, and use it.
+
+            string vocationName = value as string;
+
+            // An empty value falls back to the parameter; a non-string parameter leaves the name
+            // null, handled below.
+            if (string.IsNullOrEmpty(vocationName) && parameter != null)
+            {
+                vocationName = parameter as string;
+            }
+
+            // A null name is replaced by an empty one, so the format always receives a string and
+            // the label shows the text without a name.
+            if (vocationName == null)
+            {
+                vocationName = string.Empty;
+            }
+
+            return string.Format(Strings.RatingsSpecificationHelperFormat, vocationName);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

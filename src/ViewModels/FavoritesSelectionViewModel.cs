@@ -1,0 +1,90 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using MarketingMobileApp.DataAccess;
+
+namespace MarketingMobileApp.ViewModels
+{
+    /// <summary>
+    /// Shows the favourites for the selected vocation, newest first. Setting SelectedVocation is
+    /// what triggers the load.
+    /// </summary>
+    public class FavoritesSelectionViewModel : BaseViewModel
+    {
+        private string pageText = "Media";
+        private Vocation selectedVocation;
+
+        public ObservableCollection<SelectableFavoriteViewModel> AvailableFavorites { get; set; }
+
+        public string PageText
+        {
+            get { return pageText; }
+            set
+            {
+                pageText = value;
+                OnPropertyChanged(nameof(PageText));
+            }
+        }
+
+        public event EventHandler<EventArgs> VocationSelected;
+        public Vocation SelectedVocation
+        {
+            get
+            {
+                return selectedVocation;
+            }
+            set
+            {
+                // Assigning the same vocation again neither reloads nor notifies.
+                if(selectedVocation != value)
+                {
+                    selectedVocation = value;
+                    // The event fires before the property-changed notification, so the list is
+                    // already loaded when bound views react to the new vocation.
+                    VocationSelected?.Invoke(this, new EventArgs());
+                    OnPropertyChanged(nameof(SelectedVocation));
+                }
+            }
+        }
+
+        public FavoritesSelectionViewModel()
+        {
+            AvailableFavorites = new ObservableCollection<SelectableFavoriteViewModel>();
+            VocationSelected += FavoritesSelectionViewModel_VocationSelected;
+        }
+
+        private void FavoritesSelectionViewModel_VocationSelected(object sender, EventArgs e)
+        {
+            // LoadFavorites only appends, so switching vocations adds the new favourites after the
+            // old ones. The page text also stays "Favorites" once it has been set, even if
+            // Features is selected later.
+            LoadFavorites();
+            if (SelectedVocation != Vocation.Features)
+            {
+                PageText = "Favorites";
+            }
+        }
+
+        /// <summary>
+        /// SelectedVocation must be set before this runs; with no selection, reading its Name
+        /// throws.
+        /// </summary>
+        public void LoadFavorites()
+        {
+            using (var db = new LocalDatabase())
+            {
+                var favorites = from favorite in db.GetAll<Models.Favorite>().ToList()
+                                where favorite.Vocation == SelectedVocation.Name
+                                select favorite;
+
+                (from favorite in favorites.ToList().OrderByDescending(f => f.AddedTimeStamp)
+                select new SelectableFavoriteViewModel
+                {
+                    Name = favorite.DisplayName,
+                    ContentType = favorite.ContentType,
+                    FavoriteId = favorite.Id
+                }).ToList().ForEach(f => AvailableFavorites.Add(f));
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MarketingMobileApp.ViewModels
+{
+    public class VocationSpecificViewModel : BaseViewModel
+    {
+        public Vocation Vocation { get; set; }
+    }
+}
