@@ -236,6 +236,8 @@ namespace MarketingMobileApp.Controls
                 }
                 
                 view.BindingContext = item;
+                if (SelectionEnabled && view is VocationTile tile)
+                    tile.OnItemSelected += (sender, args) => HandleItemSelected(sender, item);
 
                 GridContainer.Children.Add(view, count, row);
 

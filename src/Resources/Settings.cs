@@ -41,6 +41,9 @@ namespace MarketingMobileApp.Resources
         private const string PageGutterPercentKey = "page_gutter_percent_key";
         private static readonly double PageGutterPercentDefault = 0.05;
 
+        private const string ContentServerAddressKey = "content_server_address";
+        private static readonly string ContentServerAddressDefault = "https://content.cynono.example/marketing/";
+
         private const string UserHasSelectedInitialVocationsKey = "user_selected_initial_vocations";
         private static readonly bool UserHasSelectedInitialVocationsDefault = false;
 
@@ -162,6 +165,21 @@ namespace MarketingMobileApp.Resources
             }
         }
 
+
+        /// <summary>
+        /// Base address of the content server the documents are downloaded from
+        /// </summary>
+        public static string ContentServerAddress
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(ContentServerAddressKey, ContentServerAddressDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(ContentServerAddressKey, value);
+            }
+        }
 
         /// <summary>
         /// Flag for whether the user has selected any initial vocations

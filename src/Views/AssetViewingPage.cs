@@ -13,7 +13,7 @@ namespace MarketingMobileApp.Views
 {
 	public class AssetViewingPage : NavigationBarPage
 	{
-		protected bool IsAssetFavorited(MediaFile asset)
+		protected internal static bool IsAssetFavorited(MediaFile asset)
 		{
 			if (asset == null)
 				return false;
@@ -24,7 +24,7 @@ namespace MarketingMobileApp.Views
 			}
 		}
 
-		protected void SaveAssetFavorite(MediaFile asset)
+		protected internal static void SaveAssetFavorite(MediaFile asset)
 		{
 			// Saving is skipped if a favourite already points at this asset, so repeat calls add
 			// no duplicate rows.
@@ -45,7 +45,7 @@ namespace MarketingMobileApp.Views
 			}
 		}
 
-		protected void DeleteAssetFavorite(MediaFile asset)
+		protected internal static void DeleteAssetFavorite(MediaFile asset)
 		{
 			using (var localDb = new LocalDatabase())
 			{

@@ -109,7 +109,7 @@ namespace MarketingMobileApp.Views
             var mediaFile = db.Get<MediaFile>(favorite.MediaFileId);
             // Videos always use the action page, and only non-video files on iOS use the iOS
             // viewer.
-            if (Extensions.IsVideo(mediaFile) || Device.RuntimePlatform != Device.iOS)
+            if (mediaFile.IsVideo() || Device.RuntimePlatform != Device.iOS)
             {
                 await Navigation.PushAsync(new AssetActionsPage(mediaFile));
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MarketingMobileApp.Analytics;
 using MarketingMobileApp.Controls;
-using MarketingMobileApp.Controls.NavigationBar;
 using MarketingMobileApp.Enums;
 using MarketingMobileApp.EventArguments;
 using MarketingMobileApp.Models;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using MarketingMobileApp.Analytics;
 using MarketingMobileApp.Controls;
 using MarketingMobileApp.Helpers;
-using MarketingMobileApp.Localization;
 using MarketingMobileApp.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

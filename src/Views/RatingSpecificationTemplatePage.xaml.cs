@@ -9,7 +9,6 @@ using MarketingMobileApp.Controls;
 using MarketingMobileApp.Converters;
 using MarketingMobileApp.DependencyServiceInterfaces;
 using MarketingMobileApp.Helpers;
-using MarketingMobileApp.Localization;
 using MarketingMobileApp.Models;
 using MarketingMobileApp.Resources;
 using MarketingMobileApp.Sharing;
