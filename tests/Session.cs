@@ -8,6 +8,8 @@ using MarketingMobileApp.DataAccess;
 using MarketingMobileApp.Helpers;
 using MarketingMobileApp.Resources;
 using MarketingMobileApp.UpdateService;
+using MarketingMobileApp.ViewModels;
+using MarketingMobileApp.Views;
 using Platform;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -141,6 +143,22 @@ namespace MarketingMobileApp.Tests
                 ((IButtonController)button).SendClicked();
             }
             Run();
+        }
+
+        /// <summary>
+        /// The first-run page: picks the content language and the vocations, then Start; waits
+        /// for the downloads and the tabs.
+        /// </summary>
+        public HomePage FirstRun(int languageIndex, params string[] vocations)
+        {
+            var page = WaitFor<DownloadVocationSelectionPage>();
+            page.FindByName<Picker>("LanguagePicker").SelectedIndex = languageIndex;
+            foreach (var tile in All<VocationSelectionItem>(page).Where(t => vocations.Contains(((VocationSelectionItemViewModel)t.BindingContext).Title)))
+            {
+                ((TapGestureRecognizer)tile.GestureRecognizers[0]).SendTapped(tile);
+            }
+            TapAngleButton("StartButton");
+            return WaitFor<HomePage>();
         }
 
         public void TapAngleButton(string name)
