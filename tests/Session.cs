@@ -77,6 +77,7 @@ namespace MarketingMobileApp.Tests
 
         public void Start()
         {
+            Stop();
             App = new App();
             App.SendStart();
             Run();
@@ -92,8 +93,9 @@ namespace MarketingMobileApp.Tests
         public T WaitFor<T>() where T : Page
         {
             RunUntil(() => Shown is T);
+            var page = (T)Shown;
             Run();
-            return (T)Shown;
+            return page;
         }
 
         /// <summary>
@@ -187,7 +189,10 @@ namespace MarketingMobileApp.Tests
             Run();
         }
 
-        public void Dispose()
+        /// <summary>
+        /// The app of an earlier start hears the update service no more.
+        /// </summary>
+        private void Stop()
         {
             Run();
             if (App != null)
@@ -195,6 +200,11 @@ namespace MarketingMobileApp.Tests
                 MessagingCenter.Unsubscribe<BackgroundUpdateService, ContentUpdatePollCompleteMessage>(App, MessagingCenterConstants.ContentUpdatePollCompleteMessage);
                 MessagingCenter.Unsubscribe<BackgroundUpdateService, ContentUpdateDownloadCompleteMessage>(App, MessagingCenterConstants.ContentUpdateDownloadCompleteMessage);
             }
+        }
+
+        public void Dispose()
+        {
+            Stop();
             Server?.Dispose();
         }
 
