@@ -119,7 +119,7 @@ namespace MarketingMobileApp.Tests
         }
 
         [Fact]
-        public void UnreachableServerAlertsAndTakesTheLoadingScreenDown()
+        public void FailedChecksAlertAndTakeTheLoadingScreenDown()
         {
             using (var session = new Session(withServer: false))
             {
@@ -127,6 +127,16 @@ namespace MarketingMobileApp.Tests
                 session.TapAngleButton("StartButton");
                 Assert.Equal(Strings.UpdateContentNetworkFailedTitle, session.Prompt());
                 Assert.IsType<LoadingScreenPage>(session.Shown);
+                session.Answer(true);
+                session.WaitFor<HomePage>();
+            }
+
+            using (var session = new Session(selectionSaved: true))
+            {
+                Settings.ContentServerAddress = session.Server.Address + "unknown/";
+                Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.DaysBetweenUpdatePolling - 1);
+                session.App.CheckForContentUpdates(true);
+                Assert.Equal(Strings.UpdateContentFailedTitle, session.Prompt());
                 session.Answer(true);
                 session.WaitFor<HomePage>();
             }
