@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MarketingMobileApp.Controls;
+using MarketingMobileApp.DataAccess;
+using MarketingMobileApp.Models;
+using MarketingMobileApp.Resources;
+using MarketingMobileApp.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace MarketingMobileApp.Tests
+{
+    public class ScreensTests
+    {
+        private static List<string> Buttons(Session session) =>
+            Session.All<DraneNix>(session.Shown).Where(d => d.IsVisible).Select(d => d.Text).ToList();
+
+        // The list's rows as a renderer builds them.
+        private static List<View> Cells(Session session) =>
+            Session.All<ListView>(session.Shown).First().TemplatedItems.Select(cell => ((ViewCell)cell).View).ToList();
+
+        private static List<string> Titles(Session session) =>
+            Cells(session).Select(view => view is ListItem item ? item.Title : ((DraneNix)view).Text).ToList();
+
+        private static void TapButtonRow(Session session, string text)
+        {
+            var gestures = (GestureControl)Cells(session).OfType<DraneNix>().Single(d => d.Text == text).Content;
+            ((TapGestureRecognizer)gestures.GestureRecognizers[0]).SendTapped(gestures);
+            session.Run();
+        }
+
+        // The phone's back button.
+        private static void Back(Session session)
+        {
+            session.Shown.Navigation.PopAsync();
+            session.Run();
+        }
+
+        private static List<MediaFile> Stored()
+        {
+            using (var db = new LocalDatabase())
+            {
+                return db.GetAll<MediaFile>().ToList();
+            }
+        }
+
+        private static AssetActionsPage OpenDocument(Session session, string vocation, string type, string document)
+        {
+            session.Tap(vocation);
+            session.Tap("Media");
+            TapButtonRow(session, type);
+            session.TapRow(document);
+            return session.WaitFor<AssetActionsPage>();
+        }
+
+        [Fact]
+        public void HomeTilesOpenTheVocationLandingPage()
+        {
+            using (var session = new Session(selectionSaved: true))
+            {
+                session.WaitFor<HomePage>();
+                session.RunUntil(() => RatingsAccess.AllRatings != null);
+
+                session.Tap("Construction");
+                session.WaitFor<VocationLandingView>();
+                Assert.Equal(new[] { "Media", "Ratings", "Cynono Total Advantage™" }, Buttons(session));
+
+                Back(session);
+                session.Tap("Aftermarket");
+                Assert.Equal(new[] { "Media", "Can't Find Your Vehicle?" }, Buttons(session));
+                session.Tap("Can't Find Your Vehicle?");
+                Assert.Equal(new[] { new Uri("https://www.cynono.example/aftermarket") }, Launcher.OpenedAddresses);
+
+                Back(session);
+                session.Tap("Mining");
+                Assert.Equal(new[] { "Media", "Ratings" }, Buttons(session));
+            }
+        }
+
+        [Fact]
+        public void MediaListsTheDownloadedDocumentsAndTheirActionsReachTheDevice()
+        {
+            using (var session = new Session())
+            {
+                session.FirstRun(0, "Construction");
+                session.Tap("Construction");
+                session.Tap("Media");
+                Assert.IsType<ContentTypeSelectionView>(session.Shown);
+                Assert.Equal(new[] { "Brochures", "Videos" }, Titles(session).OrderBy(t => t));
+
+                TapButtonRow(session, "Brochures");
+                Assert.Equal(new[] { "Construction Brochure", "Dump Truck Profile" }, Titles(session));
+                session.TapRow("Dump Truck Profile.pdf");
+                session.WaitFor<AssetActionsPage>();
+                var file = Stored().Single(f => f.DisplayName == "Dump Truck Profile.pdf");
+
+                session.Tap("Open");
+                Assert.Equal("Open: " + file.Path, session.Outbox.Last());
+
+                session.Tap("Favorite");
+                using (var db = new LocalDatabase())
+                {
+                    Assert.Equal(file.Id, db.GetAll<Favorite>().Single().MediaFileId);
+                }
+                Assert.Contains("Remove Favorite", Buttons(session));
+
+                session.Tap("Email");
+                Assert.StartsWith("Email to", session.Outbox.Last());
+                Assert.EndsWith("Attachment: " + file.Path, session.Outbox.Last());
+                session.Tap("Print");
+                Assert.Equal($"Print: Dump Truck Profile.pdf\n{file.Path}", session.Outbox.Last());
+
+                Session.Phone.RuntimePlatform = "iOS";
+                Back(session);
+                session.TapRow("Dump Truck Profile.pdf");
+                Assert.IsType<iOSAssetViewerPage>(session.Shown);
+            }
+        }
+
+        [Fact]
+        public void MediaOffersTheDownloadOfAVocationNotYetDownloaded()
+        {
+            using (var session = new Session())
+            {
+                session.FirstRun(0, "Construction");
+                session.Tap("Energy");
+                session.Tap("Media");
+                Assert.Equal(Strings.DownloadNewVocationTitle, session.Prompt());
+                session.Answer(false);
+                Assert.False(Vocation.Energy.IsTracked());
+                Assert.IsType<VocationLandingView>(session.Shown);
+
+                session.Tap("Media");
+                Session.Phone.Answer(true);
+                session.RunUntil(() => session.Shown is LoadingScreenPage);
+                Assert.True(Vocation.Energy.IsTracked());
+                session.WaitFor<HomePage>();
+                Assert.Contains(Stored(), f => f.DisplayName == "Energy Brochure.pdf" && File.Exists(f.Path));
+            }
+        }
+
+        [Fact]
+        public void OpeningAMissingDocumentDownloadsTheMissingDocumentsAgain()
+        {
+            using (var session = new Session())
+            {
+                session.FirstRun(0, "Construction");
+                var count = Stored().Count;
+                var gone = Stored().Where(f => f.DisplayName.StartsWith("Dump Truck")).ToList();
+                gone.ForEach(f => File.Delete(f.Path));
+                OpenDocument(session, "Construction", "Brochures", "Dump Truck Profile.pdf");
+
+                session.Tap("Open");
+                Assert.Equal(Strings.DocumentMissingTitle, session.Prompt());
+                session.Answer(true);
+                session.WaitFor<HomePage>();
+                Assert.All(gone, f => Assert.True(File.Exists(f.Path), f.Path));
+                Assert.Equal(count, Stored().Count);
+            }
+        }
+
+        [Fact]
+        public void FeaturesTabListsTheFeaturesDocumentsOrOffersTheDownload()
+        {
+            using (var session = new Session(selectionSaved: true))
+            {
+                var tabs = (TabbedPage)session.App.MainPage;
+                tabs.CurrentPage = tabs.Children[2];
+                Assert.Equal(Strings.MissingDocumentsTitle, session.Prompt());
+                Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.DaysBetweenUpdatePolling - 1);
+                Session.Phone.Answer(true);
+                session.RunUntil(() => session.Shown is LoadingScreenPage);
+                session.WaitFor<HomePage>();
+
+                tabs = (TabbedPage)session.App.MainPage;
+                tabs.CurrentPage = tabs.Children[2];
+                session.WaitFor<FeaturesSelectionPage>();
+                Assert.Null(Session.Phone.Pending);
+                Assert.Equal(new[] { "Transmission Features" }, Titles(session));
+                session.TapRow("Transmission Features.pdf");
+                session.WaitFor<AssetActionsPage>();
+            }
+        }
+    }
+}
