@@ -7,6 +7,8 @@ using MarketingMobileApp.DataAccess;
 using MarketingMobileApp.Models;
 using MarketingMobileApp.Resources;
 using MarketingMobileApp.Views;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -39,6 +41,15 @@ namespace MarketingMobileApp.Tests
             session.Run();
         }
 
+        // The alpha of the last painting at a point given as fractions of the canvas.
+        private static byte Alpha(SKCanvasView canvas, double x, double y)
+        {
+            using (var bitmap = SKBitmap.FromImage(canvas.Snapshot))
+            {
+                return bitmap.GetPixel((int)(x * (bitmap.Width - 1)), (int)(y * (bitmap.Height - 1))).Alpha;
+            }
+        }
+
         private static List<MediaFile> Stored()
         {
             using (var db = new LocalDatabase())
@@ -67,6 +78,8 @@ namespace MarketingMobileApp.Tests
                 session.Tap("Construction");
                 session.WaitFor<VocationLandingView>();
                 Assert.Equal(new[] { "Media", "Ratings", "Cynono Total Advantage™" }, Buttons(session));
+                var blueBar = Session.All<SKCanvasView>(session.Shown).First();
+                Assert.True(Alpha(blueBar, 1, 0) == 0 && Alpha(blueBar, 1, 1) > 0 && Alpha(blueBar, 0, 0) > 0);
 
                 Back(session);
                 session.Tap("Aftermarket");
@@ -90,6 +103,7 @@ namespace MarketingMobileApp.Tests
                 session.Tap("Media");
                 Assert.IsType<ContentTypeSelectionView>(session.Shown);
                 Assert.Equal(new[] { "Brochures", "Videos" }, Titles(session).OrderBy(t => t));
+                Assert.False(Session.All<DownloadAssetsView>(session.Shown).Single().IsVisible);
 
                 TapButtonRow(session, "Brochures");
                 Assert.Equal(new[] { "Construction Brochure", "Dump Truck Profile" }, Titles(session));
@@ -106,6 +120,12 @@ namespace MarketingMobileApp.Tests
                     Assert.Equal(file.Id, db.GetAll<Favorite>().Single().MediaFileId);
                 }
                 Assert.Contains("Remove Favorite", Buttons(session));
+                session.Tap("Remove Favorite");
+                Assert.Contains("Favorite", Buttons(session));
+                using (var db = new LocalDatabase())
+                {
+                    Assert.Empty(db.GetAll<Favorite>());
+                }
 
                 session.Tap("Email");
                 Assert.StartsWith("Email to", session.Outbox.Last());
@@ -117,6 +137,7 @@ namespace MarketingMobileApp.Tests
                 Back(session);
                 session.TapRow("Dump Truck Profile.pdf");
                 Assert.IsType<iOSAssetViewerPage>(session.Shown);
+                Assert.Equal(file.Path, ((UrlWebViewSource)Session.All<PDFViewer>(session.Shown).Single().Source).Url);
             }
         }
 
@@ -155,6 +176,11 @@ namespace MarketingMobileApp.Tests
 
                 session.Tap("Open");
                 Assert.Equal(Strings.DocumentMissingTitle, session.Prompt());
+                session.Answer(false);
+                Assert.IsType<AssetActionsPage>(session.Shown);
+                Assert.All(Stored(), f => Assert.NotEqual(DateTime.MinValue, f.LastSavedTimeStamp));
+
+                session.Tap("Open");
                 session.Answer(true);
                 session.WaitFor<HomePage>();
                 Assert.All(gone, f => Assert.True(File.Exists(f.Path), f.Path));
@@ -170,6 +196,7 @@ namespace MarketingMobileApp.Tests
                 var tabs = (TabbedPage)session.App.MainPage;
                 tabs.CurrentPage = tabs.Children[2];
                 Assert.Equal(Strings.MissingDocumentsTitle, session.Prompt());
+                // Content last checked over a polling interval ago, so the check finds the Features.
                 Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.DaysBetweenUpdatePolling - 1);
                 Session.Phone.Answer(true);
                 session.RunUntil(() => session.Shown is LoadingScreenPage);
@@ -182,6 +209,39 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal(new[] { "Transmission Features" }, Titles(session));
                 session.TapRow("Transmission Features.pdf");
                 session.WaitFor<AssetActionsPage>();
+            }
+        }
+
+        [Fact]
+        public void AnEmptyDownloadedVocationShowsTheDownloadViewWhoseButtonOffersTheDownload()
+        {
+            using (var session = new Session())
+            {
+                session.FirstRun(0, "Construction", "Mining");
+                session.Tap("Mining");
+                session.Tap("Media");
+                var view = Session.All<DownloadAssetsView>(session.Shown).Single();
+                Assert.True(view.IsVisible);
+                var button = Session.All<AngleButton>(view).Single();
+                var shape = Session.All<SKCanvasView>(button).Single();
+                Assert.True(Alpha(shape, 1, 0) == 0 && Alpha(shape, 0, 1) == 0 && Alpha(shape, 0.5, 0.5) > 0);
+
+                ((TapGestureRecognizer)button.GestureRecognizers[0]).SendTapped(button);
+                Assert.Equal(Strings.DownloadNewVocationTitle, session.Prompt());
+                session.Answer(false);
+            }
+        }
+
+        [Fact]
+        public void AssetActionsFollowTheDeviceAndVideosOpenTheActionsEvenOnIOS()
+        {
+            using (var session = new Session())
+            {
+                session.FirstRun(0, "Construction");
+                Session.Phone.RuntimePlatform = "iOS";
+                Session.Phone.DeviceServices.EmailEnabled = Session.Phone.DeviceServices.PrintingEnabled = false;
+                OpenDocument(session, "Construction", "Videos", "Construction Overview.mp4");
+                Assert.Equal(new[] { "Open", "Favorite" }, Buttons(session));
             }
         }
     }
