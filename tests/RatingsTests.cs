@@ -122,6 +122,11 @@ namespace MarketingMobileApp.Tests
                 session.TapRow("1,251 - 2,050 lb-ft");
                 Assert.Equal("Transmission Model", Title(session));
                 Assert.Equal(new[] { "4700 OFS", "4800 OFS" }, session.Rows());
+
+                session.App.MainPage.SendBackButtonPressed();
+                session.WaitFor<RatingSpecificationTemplatePage>();
+                session.TapRow("Up to 1,250 lb-ft");
+                Assert.Equal("4500 OFS", Header(session));
             }
         }
 
