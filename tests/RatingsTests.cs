@@ -184,13 +184,17 @@ namespace MarketingMobileApp.Tests
                 session.WaitFor<RatingSpecificationTemplatePage>();
                 Assert.Equal(new[] { "Dump Truck", "Mixer" }, session.Rows());
                 session.TapRow("Dump Truck");
-                Assert.Equal("Dump Truck Savings.pdf", ((AssetViewingViewModel)session.WaitFor<AssetActionsPage>().BindingContext).AssetMediaFile.DisplayName);
+                var document = ((AssetViewingViewModel)session.WaitFor<AssetActionsPage>().BindingContext).AssetMediaFile;
+                Assert.Equal("Dump Truck Savings.pdf", document.DisplayName);
 
+                // The Mixer has no document: the prompt re-downloads the ones missing on the device.
+                System.IO.File.Delete(document.Path);
                 session.App.MainPage.SendBackButtonPressed();
                 session.WaitFor<RatingSpecificationTemplatePage>();
                 session.TapRow("Mixer");
                 Assert.Equal(Strings.DocumentMissingTitle, session.Prompt());
-                session.Answer(false);
+                session.Answer(true);
+                session.RunUntil(() => System.IO.File.Exists(document.Path));
             }
         }
 
