@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using MarketingMobileApp.DataAccess;
 using MarketingMobileApp.Models;
@@ -187,14 +188,14 @@ namespace MarketingMobileApp.Tests
                 var document = ((AssetViewingViewModel)session.WaitFor<AssetActionsPage>().BindingContext).AssetMediaFile;
                 Assert.Equal("Dump Truck Savings.pdf", document.DisplayName);
 
-                // The Mixer has no document: the prompt re-downloads the ones missing on the device.
-                System.IO.File.Delete(document.Path);
+                // No Mixer document: Yes downloads again what the device lacks.
+                File.Delete(document.Path);
                 session.App.MainPage.SendBackButtonPressed();
                 session.WaitFor<RatingSpecificationTemplatePage>();
                 session.TapRow("Mixer");
                 Assert.Equal(Strings.DocumentMissingTitle, session.Prompt());
                 session.Answer(true);
-                session.RunUntil(() => System.IO.File.Exists(document.Path));
+                session.RunUntil(() => File.Exists(document.Path));
             }
         }
 
