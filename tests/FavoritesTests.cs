@@ -50,23 +50,6 @@ namespace MarketingMobileApp.Tests
             return session.WaitFor<T>();
         }
 
-        /// <summary>The phone's back button.</summary>
-        private static void Back(Session session)
-        {
-            Tabs(session).CurrentPage.SendBackButtonPressed();
-            session.Run();
-        }
-
-        /// <summary>Taps the DraneNix in a list row (the content type list).</summary>
-        private static void TapCell(Session session, string text)
-        {
-            var list = Session.All<ListView>(session.Shown).First();
-            var drane = list.TemplatedItems.SelectMany(cell => Session.All<DraneNix>(cell)).First(d => d.Text == text);
-            var gestures = (GestureControl)drane.Content;
-            ((TapGestureRecognizer)gestures.GestureRecognizers[0]).SendTapped(gestures);
-            session.Run();
-        }
-
         /// <summary>The buttons of the share menu on show.</summary>
         private static Button[] Menu(Session session) => Session.All<ModalShareControl>(session.Shown).SelectMany(Session.All<Button>).ToArray();
 
@@ -102,7 +85,7 @@ namespace MarketingMobileApp.Tests
                 ShowTab<HomePage>(session, 0);
                 session.Tap("Construction");
                 session.Tap("Media");
-                TapCell(session, "Brochures");
+                session.Tap("Brochures");
                 session.TapRow("Construction Brochure.pdf");
                 session.WaitFor<AssetActionsPage>();
                 session.Tap("Favorite");
@@ -119,8 +102,8 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal("Construction Brochure.pdf", ((AssetViewingViewModel)document.BindingContext).AssetMediaFile.DisplayName);
                 Assert.Contains(Session.All<DraneNix>(document), d => d.Text == "Remove Favorite");
 
-                Back(session);
-                Back(session);
+                session.Back();
+                session.Back();
                 session.WaitFor<FavoritesVocationSelectionPage>();
                 session.TapRow("Mining");
                 session.WaitFor<FavoritesSelectionPage>();
@@ -135,7 +118,7 @@ namespace MarketingMobileApp.Tests
                 session.TapImageButton("RightNavButton");
                 TapShare(session, "Favorite");
                 session.TapImageButton("BackButton");
-                Back(session);
+                session.Back();
                 Assert.Equal(new[] { "Mining", "Construction" }, session.Rows());
             }
         }
@@ -159,7 +142,7 @@ namespace MarketingMobileApp.Tests
                 session.Answer(true);
                 Assert.Equal(new[] { "3000 RDS" }, Favorites());
 
-                Back(session);
+                session.Back();
                 session.WaitFor<FavoritesVocationSelectionPage>();
                 Assert.Equal(new[] { "Refuse" }, session.Rows());
             }
@@ -271,7 +254,7 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal("pt", Settings.Language);
                 Assert.Contains(Session.All<Label>(contentTypes), l => l.Text == "PT");
                 Assert.Equal(new[] { "Brochures" }, session.Rows());
-                TapCell(session, "Brochures");
+                session.Tap("Brochures");
                 Assert.Equal(new[] { "Folheto Construção.pdf" }, session.Rows());
 
                 session.TapImageButton("BackButton");

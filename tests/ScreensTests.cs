@@ -27,20 +27,6 @@ namespace MarketingMobileApp.Tests
         private static List<string> Titles(Session session) =>
             Cells(session).Select(view => view is ListItem item ? item.Title : ((DraneNix)view).Text).ToList();
 
-        private static void TapButtonRow(Session session, string text)
-        {
-            var gestures = (GestureControl)Cells(session).OfType<DraneNix>().Single(d => d.Text == text).Content;
-            ((TapGestureRecognizer)gestures.GestureRecognizers[0]).SendTapped(gestures);
-            session.Run();
-        }
-
-        // The phone's back button.
-        private static void Back(Session session)
-        {
-            session.Shown.Navigation.PopAsync();
-            session.Run();
-        }
-
         // The alpha of the last painting at a point given as fractions of the canvas.
         private static byte Alpha(SKCanvasView canvas, double x, double y)
         {
@@ -50,19 +36,11 @@ namespace MarketingMobileApp.Tests
             }
         }
 
-        private static List<MediaFile> Stored()
-        {
-            using (var db = new LocalDatabase())
-            {
-                return db.GetAll<MediaFile>().ToList();
-            }
-        }
-
         private static AssetActionsPage OpenDocument(Session session, string vocation, string type, string document)
         {
             session.Tap(vocation);
             session.Tap("Media");
-            TapButtonRow(session, type);
+            session.Tap(type);
             session.TapRow(document);
             return session.WaitFor<AssetActionsPage>();
         }
@@ -81,13 +59,13 @@ namespace MarketingMobileApp.Tests
                 var blueBar = Session.All<SKCanvasView>(session.Shown).First();
                 Assert.True(Alpha(blueBar, 1, 0) == 0 && Alpha(blueBar, 1, 1) > 0 && Alpha(blueBar, 0, 0) > 0);
 
-                Back(session);
+                session.Back();
                 session.Tap("Aftermarket");
                 Assert.Equal(new[] { "Media", "Can't Find Your Vehicle?" }, Buttons(session));
                 session.Tap("Can't Find Your Vehicle?");
                 Assert.Equal(new[] { new Uri("https://www.cynono.example/aftermarket") }, Launcher.OpenedAddresses);
 
-                Back(session);
+                session.Back();
                 session.Tap("Mining");
                 Assert.Equal(new[] { "Media", "Ratings" }, Buttons(session));
             }
@@ -105,11 +83,11 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal(new[] { "Brochures", "Videos" }, Titles(session).OrderBy(t => t));
                 Assert.False(Session.All<DownloadAssetsView>(session.Shown).Single().IsVisible);
 
-                TapButtonRow(session, "Brochures");
+                session.Tap("Brochures");
                 Assert.Equal(new[] { "Construction Brochure", "Dump Truck Profile" }, Titles(session));
                 session.TapRow("Dump Truck Profile.pdf");
                 session.WaitFor<AssetActionsPage>();
-                var file = Stored().Single(f => f.DisplayName == "Dump Truck Profile.pdf");
+                var file = Session.Stored().Single(f => f.DisplayName == "Dump Truck Profile.pdf");
 
                 session.Tap("Open");
                 Assert.Equal("Open: " + file.Path, session.Outbox.Last());
@@ -134,7 +112,7 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal($"Print: Dump Truck Profile.pdf\n{file.Path}", session.Outbox.Last());
 
                 Session.Phone.RuntimePlatform = "iOS";
-                Back(session);
+                session.Back();
                 session.TapRow("Dump Truck Profile.pdf");
                 Assert.IsType<iOSAssetViewerPage>(session.Shown);
                 Assert.Equal(file.Path, ((UrlWebViewSource)Session.All<PDFViewer>(session.Shown).Single().Source).Url);
@@ -159,7 +137,7 @@ namespace MarketingMobileApp.Tests
                 session.RunUntil(() => session.Shown is LoadingScreenPage);
                 Assert.True(Vocation.Energy.IsTracked());
                 session.WaitFor<HomePage>();
-                Assert.Contains(Stored(), f => f.DisplayName == "Energy Brochure.pdf" && File.Exists(f.Path));
+                Assert.Contains(Session.Stored(), f => f.DisplayName == "Energy Brochure.pdf" && File.Exists(f.Path));
             }
         }
 
@@ -169,8 +147,8 @@ namespace MarketingMobileApp.Tests
             using (var session = new Session())
             {
                 session.FirstRun(0, "Construction");
-                var count = Stored().Count;
-                var gone = Stored().Where(f => f.DisplayName.StartsWith("Dump Truck")).ToList();
+                var count = Session.Stored().Count;
+                var gone = Session.Stored().Where(f => f.DisplayName.StartsWith("Dump Truck")).ToList();
                 gone.ForEach(f => File.Delete(f.Path));
                 OpenDocument(session, "Construction", "Brochures", "Dump Truck Profile.pdf");
 
@@ -178,13 +156,13 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal(Strings.DocumentMissingTitle, session.Prompt());
                 session.Answer(false);
                 Assert.IsType<AssetActionsPage>(session.Shown);
-                Assert.All(Stored(), f => Assert.NotEqual(DateTime.MinValue, f.LastSavedTimeStamp));
+                Assert.All(Session.Stored(), f => Assert.NotEqual(DateTime.MinValue, f.LastSavedTimeStamp));
 
                 session.Tap("Open");
                 session.Answer(true);
                 session.WaitFor<HomePage>();
                 Assert.All(gone, f => Assert.True(File.Exists(f.Path), f.Path));
-                Assert.Equal(count, Stored().Count);
+                Assert.Equal(count, Session.Stored().Count);
             }
         }
 

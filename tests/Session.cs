@@ -6,6 +6,7 @@ using MarketingMobileApp;
 using MarketingMobileApp.Controls;
 using MarketingMobileApp.DataAccess;
 using MarketingMobileApp.Helpers;
+using MarketingMobileApp.Models;
 using MarketingMobileApp.Resources;
 using MarketingMobileApp.UpdateService;
 using MarketingMobileApp.ViewModels;
@@ -116,7 +117,7 @@ namespace MarketingMobileApp.Tests
 
         public static IEnumerable<T> All<T>(Element root) where T : Element
         {
-            foreach (var child in ((IElementController)root).LogicalChildren.Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.OfType<Element>() : Enumerable.Empty<Element>()))
+            foreach (var child in ((IElementController)root).LogicalChildren.Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.OfType<Element>().Concat(list.TemplatedItems) : Enumerable.Empty<Element>()))
             {
                 if (child is T match)
                 {
@@ -161,6 +162,23 @@ namespace MarketingMobileApp.Tests
             }
             TapAngleButton("StartButton");
             return WaitFor<HomePage>();
+        }
+
+        /// <summary>
+        /// The phone's back button.
+        /// </summary>
+        public void Back()
+        {
+            App.MainPage.SendBackButtonPressed();
+            Run();
+        }
+
+        public static List<MediaFile> Stored()
+        {
+            using (var db = new LocalDatabase())
+            {
+                return db.GetAll<MediaFile>().OrderBy(f => f.DisplayName).ToList();
+            }
         }
 
         public void TapAngleButton(string name)

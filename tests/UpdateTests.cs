@@ -18,14 +18,6 @@ namespace MarketingMobileApp.Tests
 {
     public class UpdateTests
     {
-        private static List<MediaFile> Stored()
-        {
-            using (var db = new LocalDatabase())
-            {
-                return db.GetAll<MediaFile>().OrderBy(f => f.DisplayName).ToList();
-            }
-        }
-
         [Fact]
         public void FirstRunDownloadsTheChosenVocations()
         {
@@ -35,7 +27,7 @@ namespace MarketingMobileApp.Tests
 
                 Assert.True(Vocation.Energy.IsTracked() && !Vocation.Mining.IsTracked());
                 Assert.True(Settings.GetHasVocationBeenDownloaded(Vocation.Construction) && Settings.GetHasVocationBeenDownloaded(Vocation.Energy));
-                var files = Stored();
+                var files = Session.Stored();
                 Assert.Equal(new[] { "Construction Brochure.pdf", "Construction Overview.mp4", "Dump Truck Profile.pdf", "Dump Truck Savings.pdf", "Energy Brochure.pdf", "Frac Pump Savings.pdf", "Price List.pdf", "Transmission Features.pdf" },
                     files.Select(f => f.DisplayName));
                 Assert.All(files, f => Assert.True(File.Exists(f.Path)));
@@ -53,7 +45,7 @@ namespace MarketingMobileApp.Tests
                 session.WaitFor<HomePage>();
 
                 Assert.All(Vocation.OrderedVocations, v => Assert.True(v.IsTracked()));
-                Assert.Empty(Stored());
+                Assert.Empty(Session.Stored());
             }
         }
 
@@ -63,7 +55,7 @@ namespace MarketingMobileApp.Tests
             using (var session = new Session())
             {
                 session.FirstRun(0, "Construction");
-                var before = Stored();
+                var before = Session.Stored();
                 var profile = before.Single(f => f.DisplayName == "Dump Truck Profile.pdf");
                 using (var db = new LocalDatabase())
                 {
@@ -80,7 +72,7 @@ namespace MarketingMobileApp.Tests
                 session.WaitFor<LoadingScreenPage>();
                 session.WaitFor<HomePage>();
 
-                var after = Stored();
+                var after = Session.Stored();
                 Assert.Equal(new[] { "Construction Brochure.pdf", "Dump Truck Profile.pdf", "Dump Truck Savings.pdf", "Mixer Profile.pdf", "Price List.pdf", "Transmission Features.pdf" }, after.Select(f => f.DisplayName));
                 var newProfile = after.Single(f => f.DisplayName == "Dump Truck Profile.pdf");
                 Assert.NotEqual(profile.Id, newProfile.Id);
@@ -105,7 +97,7 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal(Strings.UpdateContentTitle, session.Prompt());
                 session.Answer(false);
                 Assert.IsType<HomePage>(session.Shown);
-                Assert.Empty(Stored());
+                Assert.Empty(Session.Stored());
 
                 Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.MaximumDaysBetweenUpdate - 1);
                 session.Start();
@@ -113,7 +105,7 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal(Strings.UpdateContentTitle, session.Prompt());
                 session.Answer(true);
                 session.WaitFor<HomePage>();
-                Assert.Contains(Stored(), f => f.DisplayName == "Construction Brochure.pdf");
+                Assert.Contains(Session.Stored(), f => f.DisplayName == "Construction Brochure.pdf");
                 Assert.True(DateTime.UtcNow - Settings.LastContentUpdateUtc < TimeSpan.FromMinutes(1));
             }
         }
