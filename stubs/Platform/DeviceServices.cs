@@ -33,10 +33,6 @@ namespace Platform
 
         public bool PrintingEnabled { get; set; } = true;
 
-        public SharingMessage SharingRegistration { get; private set; }
-
-        public MediaFile PrintingRegistration { get; private set; }
-
         public void Record(string line)
         {
             lock (Outbox)
@@ -46,21 +42,14 @@ namespace Platform
             phone.Log(line);
         }
 
-        public Task RegisterForSharingAsync(SharingMessage message)
-        {
-            SharingRegistration = message;
-            return Task.CompletedTask;
-        }
+        // Sharing and printing registrations only prepare the platform's share and print sheets.
+        public Task RegisterForSharingAsync(SharingMessage message) => Task.CompletedTask;
 
-        public void UnregisterForSharing() => SharingRegistration = null;
+        public void UnregisterForSharing() { }
 
-        public Task RegisterForPrintingAsync(MediaFile mediaFile)
-        {
-            PrintingRegistration = mediaFile;
-            return Task.CompletedTask;
-        }
+        public Task RegisterForPrintingAsync(MediaFile mediaFile) => Task.CompletedTask;
 
-        public void UnregisterForPrinting() => PrintingRegistration = null;
+        public void UnregisterForPrinting() { }
 
         public void SendEmailMessage(SharingMessage message, string recipient = null) =>
             Record($"Email to {recipient ?? "(chosen by the user)"}: {message.MessageTitle}\n{message.MessageBody}\n{message.MessageBodyHtml}"

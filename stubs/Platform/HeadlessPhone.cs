@@ -59,8 +59,6 @@ namespace Platform
         /// </summary>
         public object Pending { get; private set; }
 
-        public event Action<object> Prompted;
-
         /// <summary>
         /// The page on screen: the current page inside the app's tabs and navigation pages.
         /// </summary>
@@ -140,7 +138,6 @@ namespace Platform
         {
             Log(text);
             Pending = prompt;
-            Prompted?.Invoke(prompt);
         }
 
         private static Page LeafPage(Page page)
