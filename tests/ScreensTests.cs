@@ -174,8 +174,6 @@ namespace MarketingMobileApp.Tests
                 var tabs = (TabbedPage)session.App.MainPage;
                 tabs.CurrentPage = tabs.Children[2];
                 Assert.Equal(Strings.MissingDocumentsTitle, session.Prompt());
-                // Content last checked over a polling interval ago, so the check finds the Features.
-                Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.DaysBetweenUpdatePolling - 1);
                 Session.Phone.Answer(true);
                 session.RunUntil(() => session.Shown is LoadingScreenPage);
                 session.WaitFor<HomePage>();

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using MarketingMobileApp.Analytics;
 using MarketingMobileApp.Models;
+using MarketingMobileApp.Resources;
 using MarketingMobileApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -47,6 +48,8 @@ namespace MarketingMobileApp.Views
             if (result)
             {
                 var app = (App)Application.Current;
+                // Back-dated like every forced check, so the check downloads at once.
+                Settings.LastContentUpdateUtc = DateTime.UtcNow.Subtract(TimeSpan.FromDays(Settings.DaysBetweenUpdatePolling + 1));
                 // True is passed when the user has chosen to download.
                 app.CheckForContentUpdates(true);
             }
