@@ -83,8 +83,7 @@ namespace MarketingMobileApp.UpdateService
                 }
                 catch (Exception e)
                 {
-                    CynonoAnalytics.TrackError(e, false, new Dictionary<string, string> { { "Class", "BackgroundUpdateService" }, { "Method", "CheckForContentUpdatesAsync" } });
-                    reply.Status = e is ConnectionFailureException ? ContentUpdateStatus.NetworkFailure : ContentUpdateStatus.ContentUpdateFailed;
+                    reply.Status = FailureStatus(e, nameof(CheckForContentUpdatesAsync));
                 }
             }
 
@@ -121,12 +120,20 @@ namespace MarketingMobileApp.UpdateService
             }
             catch (Exception e)
             {
-                CynonoAnalytics.TrackError(e, false, new Dictionary<string, string> { { "Class", "BackgroundUpdateService" }, { "Method", "DownloadContentUpdatesAsync" } });
-                status = e is ConnectionFailureException ? ContentUpdateStatus.NetworkFailure : ContentUpdateStatus.ContentUpdateFailed;
+                status = FailureStatus(e, nameof(DownloadContentUpdatesAsync));
             }
 
             Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(this, MessagingCenterConstants.ContentUpdateDownloadCompleteMessage,
                 new ContentUpdateDownloadCompleteMessage { Status = status }));
+        }
+
+        /// <summary>
+        /// An unreachable server is a network failure; anything else fails the update.
+        /// </summary>
+        private static ContentUpdateStatus FailureStatus(Exception e, string method)
+        {
+            CynonoAnalytics.TrackError(e, false, new Dictionary<string, string> { { "Class", "BackgroundUpdateService" }, { "Method", method } });
+            return e is ConnectionFailureException ? ContentUpdateStatus.NetworkFailure : ContentUpdateStatus.ContentUpdateFailed;
         }
 
         private static IEnumerable<Vocation> TrackedVocations() => Vocation.OrderedVocations.Where(vocation => vocation.IsTracked());
