@@ -237,9 +237,10 @@ namespace MarketingMobileApp
                 }
 
                 // Only a forced request has put up the loading screen by this point, so only then
-                // is it taken down.
+                // is it taken down, and prompted polls are handled again.
                 if(message.RequestSkipUserAcceptancePrompt)
                 {
+                    this.hasRequestedForcefulUpdate = false;
                     this.RemoveLoadingScreen();
                 }
             }

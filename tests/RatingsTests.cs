@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using MarketingMobileApp.Resources;
 using MarketingMobileApp.Sharing;
 using MarketingMobileApp.ViewModels;
 using MarketingMobileApp.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -184,6 +186,9 @@ namespace MarketingMobileApp.Tests
                 Landing("Construction", session).Tap("Cynono Total Advantage™");
                 session.WaitFor<RatingSpecificationTemplatePage>();
                 Assert.Equal(new[] { "Dump Truck", "Mixer" }, session.Rows());
+                session.Tap(Strings.ATAQuestions);
+                Assert.Equal(new[] { new Uri("https://www.cynono.example/ratings") }, Launcher.OpenedAddresses);
+                Assert.Empty(session.Outbox);
                 session.TapRow("Dump Truck");
                 var document = ((AssetViewingViewModel)session.WaitFor<AssetActionsPage>().BindingContext).AssetMediaFile;
                 Assert.Equal("Dump Truck Savings.pdf", document.DisplayName);
@@ -224,6 +229,10 @@ namespace MarketingMobileApp.Tests
                 Assert.Equal(new[] { "3000 RDS" }, Rows(new TransmissionModelSelectionViewModel(construction, truck, low, Item<VehicleWeightRatingRange>(weight, "Up to 26,000 lbs"))));
                 Assert.Equal(new[] { "3500 RDS" }, Rows(new TransmissionModelSelectionViewModel(construction, truck, low, Item<VehicleWeightRatingRange>(weight, "26,001 - 33,000 lbs"))));
                 Assert.Single(VehicleWeightRatingRange.GetVehicleWeightRatingRanges(RatingsAccess.FindMatchingRating("Construction", "3500 RDS", "Dump Truck"), true));
+                // A 3K rating with a GCW alone is weighed by its GCW.
+                RatingsAccess.GetRatingsForVocation("Construction").Add(new Rating { Vocation = new Option { DisplayName = "Construction" }, Vehicle = truck, Model = new VehicleModel { DisplayName = "3200 RDS" }, GCW = new Option { DisplayName = "30,000 lbs" }, MaxInputTorque = new Option { DisplayName = "600 lb-ft" } });
+                Assert.Equal(new[] { "3200 RDS", "3500 RDS" }, Rows(new TransmissionModelSelectionViewModel(construction, truck, low, Item<VehicleWeightRatingRange>(weight, "26,001 - 33,000 lbs"))));
+                Assert.True((TorqueRatingRange)null == null);
 
                 var haul = new Vehicle { DisplayName = "Haul Truck" };
                 torque = new TorqueSelectionViewModel(Vocation.Mining, haul);

@@ -52,6 +52,8 @@ namespace MarketingMobileApp.Tests
             {
                 session.WaitFor<HomePage>();
                 session.RunUntil(() => RatingsAccess.AllRatings != null);
+                // Two 160 wide tiles with the 10 spacing between them fit the 360 wide phone.
+                Assert.All(Session.All<VocationTile>(session.Shown), tile => Assert.Equal(160, tile.Width));
 
                 session.Tap("Construction");
                 session.WaitFor<VocationLandingView>();
@@ -68,6 +70,26 @@ namespace MarketingMobileApp.Tests
                 session.Back();
                 session.Tap("Mining");
                 Assert.Equal(new[] { "Media", "Ratings" }, Buttons(session));
+            }
+        }
+
+        [Fact]
+        public void TheTileGridLaysOutItemsSetAfterItsSizeAtAnyWidth()
+        {
+            using (new Session(withServer: false, start: false))
+            {
+                var grid = new GridViewControl { ItemWidth = 160, ItemHeight = 140, InterColumnSpacing = 10, StretchType = Enums.GridViewControlStretchType.StretchColumnSpacing };
+                var container = grid.FindByName<Grid>("GridContainer");
+                grid.Layout(new Rectangle(0, 0, 200, 600));
+                grid.ItemTemplate = new DataTemplate(typeof(Label));
+                grid.ItemsSource = new[] { "a", "b" };
+                Assert.Equal(2, container.Children.Count);
+                // One column: no gap to widen.
+                Assert.Equal(10, container.ColumnSpacing);
+
+                // Narrower than a tile: still one column.
+                grid.Layout(new Rectangle(0, 0, 100, 600));
+                Assert.Equal(new[] { 0, 1 }, container.Children.Select(Grid.GetRow));
             }
         }
 

@@ -92,8 +92,13 @@ namespace MarketingMobileApp.Tests
             using (var session = new Session(selectionSaved: true, start: false))
             {
                 Vocation.Construction.StartTracking();
-                Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.DaysBetweenUpdatePolling - 1);
                 session.Start();
+                // A forced check that finds nothing to do leaves later scheduled checks prompting.
+                session.App.CheckForContentUpdates(true);
+                session.WaitFor<LoadingScreenPage>();
+                session.WaitFor<HomePage>();
+                Settings.LastContentUpdateUtc = DateTime.UtcNow.AddDays(-Settings.DaysBetweenUpdatePolling - 1);
+                BackgroundUpdateService.RegisterSingleton();
                 Assert.Equal(Strings.UpdateContentTitle, session.Prompt());
                 session.Answer(false);
                 Assert.IsType<HomePage>(session.Shown);

@@ -24,8 +24,8 @@ namespace MarketingMobileApp.Controls
         /// shows until it is set.
         /// </summary>
         public static BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(AngleButton), Color.Transparent, BindingMode.TwoWay);
-        public static BindableProperty LeftAngleProperty = BindableProperty.Create(nameof(LeftAngle), typeof(double), typeof(AngleButton), 0.0, BindingMode.TwoWay);
-        public static BindableProperty RightAngleProperty = BindableProperty.Create(nameof(RightAngle), typeof(double), typeof(AngleButton), 0.0, BindingMode.TwoWay);
+        public static BindableProperty LeftAngleProperty = BindableProperty.Create(nameof(LeftAngle), typeof(double), typeof(AngleButton), 90.0, BindingMode.TwoWay);
+        public static BindableProperty RightAngleProperty = BindableProperty.Create(nameof(RightAngle), typeof(double), typeof(AngleButton), 90.0, BindingMode.TwoWay);
 
         /// <summary>
         /// The button text property
@@ -148,7 +148,7 @@ namespace MarketingMobileApp.Controls
 
             // Colour and angles are read only here, while painting. Setting them later does not
             // trigger a redraw by itself.
-            var paint = new SKPaint
+            using var paint = new SKPaint
             {
                 IsAntialias = true,
                 Style = SKPaintStyle.Fill,
@@ -172,7 +172,7 @@ namespace MarketingMobileApp.Controls
             float xOffsetFromUpperRightPerpendicularLine = (float)(height / Math.Tan(angleFromLowerLeftCornerToPerpendicularLine));
 
             // Create parallelogram
-            SKPath path = new SKPath();
+            using SKPath path = new SKPath();
 
             // Upper left corner
             path.MoveTo(0, 0);

@@ -208,7 +208,7 @@ namespace MarketingMobileApp.Controls
             // The surface is cleared to transparent on every paint so that only the slanted shape
             // covers the background image.
             canvas.Clear(SKColors.Transparent);
-            SKPaint fill = new SKPaint
+            using SKPaint fill = new SKPaint
             {
                 IsAntialias = true,
                 Style = SKPaintStyle.Fill,
@@ -223,7 +223,7 @@ namespace MarketingMobileApp.Controls
             // − 60 / 2.904 ≈ 279.3. The top edge is shorter than the bottom one, giving a right
             // edge that leans 71° from horizontal.
             float offset = (float)(width - height / Math.Tan(71 * (Math.PI / 180)));
-            var p1 = new SKPath();
+            using var p1 = new SKPath();
             p1.MoveTo(0, 0);
             p1.LineTo(0, height);
             p1.LineTo(width, height);
@@ -236,7 +236,7 @@ namespace MarketingMobileApp.Controls
         {
             SKCanvas canvas = e.Surface.Canvas;
             canvas.Clear(SKColors.Transparent);
-            SKPaint fill = new SKPaint
+            using SKPaint fill = new SKPaint
             {
                 IsAntialias = true,
                 Style = SKPaintStyle.Fill,
@@ -248,7 +248,7 @@ namespace MarketingMobileApp.Controls
             // Same 71° angle as the blue bar, so the two slanted edges run parallel. Worked
             // example: with height 40 the bottom-left corner is inset 40 / 2.904 ≈ 13.8 pixels.
             var offset = (float)(height / Math.Tan(71 * (Math.PI / 180)));
-            SKPath p1 = new SKPath();
+            using SKPath p1 = new SKPath();
             p1.MoveTo(0, 0);
             p1.LineTo(width, 0);
             p1.LineTo(width, height);

@@ -184,9 +184,9 @@ namespace MarketingMobileApp.Controls
                 return;
             }
 
-            if (Command.CanExecute(null))
+            if (Command.CanExecute(CommandParameter))
             {
-                Command.Execute(null);
+                Command.Execute(CommandParameter);
             }
         }
 

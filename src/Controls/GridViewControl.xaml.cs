@@ -15,14 +15,16 @@ namespace MarketingMobileApp.Controls
             nameof(ItemsSource),
             typeof(IEnumerable),
             typeof(GridViewControl),
-            defaultBindingMode: BindingMode.OneWay
+            defaultBindingMode: BindingMode.OneWay,
+            propertyChanged: ItemsChanged
         );
 
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(
             nameof(ItemTemplate),
             typeof(DataTemplate),
             typeof(GridViewControl),
-            defaultBindingMode: BindingMode.OneWay
+            defaultBindingMode: BindingMode.OneWay,
+            propertyChanged: ItemsChanged
         );
 
         public static readonly BindableProperty InterRowSpacingProperty = BindableProperty.Create(
@@ -65,13 +67,9 @@ namespace MarketingMobileApp.Controls
             BindingMode.OneWay
         );
 
-        /// <summary>
-        /// The stored value is cast to IEnumerable&lt;object&gt;, so a sequence of value types such
-        /// as List&lt;int&gt; fails here.
-        /// </summary>
-        public IEnumerable<object> ItemsSource
+        public IEnumerable ItemsSource
         {
-            get => (IEnumerable<object>)GetValue(ItemsSourceProperty);
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
         }
         
@@ -132,6 +130,16 @@ namespace MarketingMobileApp.Controls
             });
         }
 
+        private static void ItemsChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            // Items or a template set after the first layout are laid out at the current size.
+            var control = (GridViewControl)bindable;
+            if (control.currentSize != default(Size))
+            {
+                control.LayoutContentGridChildren();
+            }
+        }
+
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);
@@ -141,8 +149,8 @@ namespace MarketingMobileApp.Controls
             {
                 var newSize = new Size(width, height);
 
-                // Only a change of size triggers a rebuild; setting ItemsSource, ItemTemplate or
-                // the sizing properties alone does not lay the grid out again.
+                // A change of size, ItemsSource or ItemTemplate triggers a rebuild; setting the
+                // sizing properties alone does not lay the grid out again.
                 if (currentSize != newSize)
                 {
                     // only do a layout update if our size has changed
@@ -156,8 +164,8 @@ namespace MarketingMobileApp.Controls
         {
             double singleItemWidth = ItemWidth + InterColumnSpacing;
             // Each column is counted with its spacing, so 360 wide, ItemWidth 100 and spacing 10
-            // give 110 per column, 3 columns and 30 left over.
-            int maximumColumnCount = (int)(currentSize.Width / singleItemWidth);
+            // give 110 per column, 3 columns and 30 left over. At least one column is kept.
+            int maximumColumnCount = Math.Max(1, (int)(currentSize.Width / singleItemWidth));
             double remainingSpaceForPadding = currentSize.Width - (maximumColumnCount * singleItemWidth);
             double columnWidth = ItemWidth;
             double interColumnPadding = InterColumnSpacing;
@@ -168,10 +176,10 @@ namespace MarketingMobileApp.Controls
             switch (StretchType)
             {
                 case GridViewControlStretchType.NoStretch:
-                    controlRightPadding = 0.0;
-                    // All leftover goes to the left padding, so the columns sit against the right
+                    controlLeftPadding = 0.0;
+                    // All leftover goes to the right padding, so the columns sit against the left
                     // edge.
-                    controlLeftPadding = remainingSpaceForPadding;
+                    controlRightPadding = remainingSpaceForPadding;
                     break;
                 case GridViewControlStretchType.NoStretchCenterContent:
                     controlRightPadding = remainingSpaceForPadding / 2.0;
@@ -179,8 +187,8 @@ namespace MarketingMobileApp.Controls
                     break;
                 case GridViewControlStretchType.StretchColumnSpacing:
                     // The leftover is shared among the gaps, one fewer than the columns, so 30
-                    // over 3 columns adds 15 to each gap.
-                    interColumnPadding = InterColumnSpacing + (remainingSpaceForPadding / (maximumColumnCount - 1));
+                    // over 3 columns adds 15 to each gap. A single column has no gap to widen.
+                    interColumnPadding = InterColumnSpacing + (maximumColumnCount > 1 ? remainingSpaceForPadding / (maximumColumnCount - 1) : 0.0);
                     break;
                 case GridViewControlStretchType.StretchColumns:
                     // The leftover is shared among the columns, so 30 over 3 columns makes each
@@ -190,10 +198,9 @@ namespace MarketingMobileApp.Controls
                     break;
             }
 
-            // The width handed on as the column width includes the inter-column padding, which is
-            // also set as the grid's ColumnSpacing.
-            double singleColumnWidth = columnWidth + interColumnPadding;
-            InsertGridContentViews(controlLeftPadding, controlRightPadding, interColumnPadding, maximumColumnCount, singleColumnWidth, rowHeight);
+            // The inter-column padding is set as the grid's ColumnSpacing, so it is not part of the
+            // column width.
+            InsertGridContentViews(controlLeftPadding, controlRightPadding, interColumnPadding, maximumColumnCount, columnWidth, rowHeight);
         }
 
         private void InsertGridContentViews(double controlLeftPadding, double controlRightPadding, double interColumnPadding, int maximumColumnCount, double columnWidth, double rowHeight)
@@ -215,8 +222,13 @@ namespace MarketingMobileApp.Controls
             var count = 0;
             var row = 0;
 
-            // ItemsSource and ItemTemplate must be set before the first layout with a positive
-            // size; an empty source leaves no rows.
+            // Until both ItemsSource and ItemTemplate are set, and with an empty source, there are
+            // no rows.
+            if (ItemsSource == null || ItemTemplate == null)
+            {
+                return;
+            }
+
             foreach (var item in ItemsSource)
             {
                 // A row is added only when its first item arrives, so no empty trailing row is

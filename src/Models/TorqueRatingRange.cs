@@ -114,7 +114,11 @@ namespace MarketingMobileApp.Models
 
         public static bool operator ==(TorqueRatingRange lhs, TorqueRatingRange rhs)
         {
-            if (lhs is null)
+            if (ReferenceEquals(lhs, rhs))
+            {
+                return true;
+            }
+            else if (lhs is null)
             {
                 return false;
             }

@@ -55,13 +55,16 @@ namespace MarketingMobileApp.ViewModels
 
         private void FavoritesSelectionViewModel_VocationSelected(object sender, EventArgs e)
         {
-            // LoadFavorites only appends, so switching vocations adds the new favourites after the
-            // old ones. The page text also stays "Favorites" once it has been set, even if
-            // Features is selected later.
+            // LoadFavorites replaces the list, so switching vocations shows only the new
+            // favourites. Features keeps the media heading.
             LoadFavorites();
             if (SelectedVocation != Vocation.Features)
             {
                 PageText = "Favorites";
+            }
+            else
+            {
+                PageText = "Media";
             }
         }
 
@@ -71,6 +74,7 @@ namespace MarketingMobileApp.ViewModels
         /// </summary>
         public void LoadFavorites()
         {
+            AvailableFavorites.Clear();
             using (var db = new LocalDatabase())
             {
                 var favorites = from favorite in db.GetAll<Models.Favorite>().ToList()

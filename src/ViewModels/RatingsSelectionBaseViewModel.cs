@@ -139,7 +139,7 @@ namespace MarketingMobileApp.ViewModels
 
             // 3K models match any range starting at 26,000 or more whose upper bound does not
             // exceed the rating's GVW.
-            if (range != null && family == RatingsModelFamily.Family3K && range.LowerBound >= 26000 && range.UpperBound <= rating.GVW.ParsedValue)
+            if (range != null && family == RatingsModelFamily.Family3K && range.LowerBound >= 26000 && range.UpperBound <= rating.GVW?.ParsedValue)
                 return true;
 
             if (IsValidWeightOption(rating.GVW))

@@ -79,8 +79,11 @@ namespace MarketingMobileApp.ViewModels
 
         private void OnVocationChanged(object sender, VocationEventArgs e)
         {
-            // Reset first. Only the aftermarket branch turns the can't-find section back on.
+            // Reset first, so sections hidden for an earlier vocation show again. Only the
+            // aftermarket branch turns the can't-find section back on.
             IsCantFindVisible = false;
+            IsRatingsVisible = true;
+            IsCalculationVisible = true;
 
             // Aftermarket has no ratings or calculations, so both sections are hidden. The method
             // returns before any ratings lookup.

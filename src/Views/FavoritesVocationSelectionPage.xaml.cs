@@ -67,10 +67,11 @@ namespace MarketingMobileApp.Views
                                             "FavoritesVocationSelectionPage - Selected Vocation", null);
 
                 NavigationBarPage nextPage = new FavoritesSelectionPage(item.Vocation);
-                disableClicks = false;
+                disableClicks = true;
                 // The pushed page shows a back button; this root page hides its own.
                 nextPage.PrepareBackButton(true);
                 await this.Navigation.PushAsync(nextPage);
+                disableClicks = false;
             }
         }
     }

@@ -209,6 +209,8 @@ namespace MarketingMobileApp.Views
             }
 
             DismissModal();
+
+            MessagingCenter.Send(new object(), MessagingCenterConstants.FavoritesEditedCompleteMessage);
         }
     }
 }

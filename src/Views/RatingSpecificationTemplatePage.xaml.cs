@@ -86,8 +86,7 @@ namespace MarketingMobileApp.Views
             BindingContext = this.ratingViewModel = ratingViewModel;
 
             // The exact type is compared, so subclasses of CalculationSelectionViewModel keep the
-            // converter-bound text. With no email account on the device, the button is hidden
-            // because its only action would be an email.
+            // converter-bound text. With no email account on the device, the button is hidden.
             if (ratingViewModel.GetType() == typeof(CalculationSelectionViewModel))
             {
                 if (DependencyService.Get<IDeviceCapabilityService>().EmailEnabled)
@@ -104,7 +103,7 @@ namespace MarketingMobileApp.Views
         private async void CantFindButton_Click(object sender, EventArgs e)
         {
             var selectedVocation = ratingViewModel.Vocation;
-            var isCalculationFlow = ratingViewModel.Vocation.GetType().Equals(typeof(CalculationSelectionViewModel));
+            var isCalculationFlow = ratingViewModel.GetType().Equals(typeof(CalculationSelectionViewModel));
 
             if (isCalculationFlow)
             {
