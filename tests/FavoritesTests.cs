@@ -100,7 +100,7 @@ namespace MarketingMobileApp.Tests
                 session.TapRow("Construction Brochure.pdf");
                 var document = session.WaitFor<AssetActionsPage>();
                 Assert.Equal("Construction Brochure.pdf", ((AssetViewingViewModel)document.BindingContext).AssetMediaFile.DisplayName);
-                Assert.Contains(Session.All<DraneNix>(document), d => d.Text == "Remove Favorite");
+                Assert.Contains(Session.All<ImageTextButton>(document), d => d.Text == "Remove Favorite");
 
                 session.Back();
                 session.Back();

@@ -18,14 +18,14 @@ namespace MarketingMobileApp.Tests
     public class ScreensTests
     {
         private static List<string> Buttons(Session session) =>
-            Session.All<DraneNix>(session.Shown).Where(d => d.IsVisible).Select(d => d.Text).ToList();
+            Session.All<ImageTextButton>(session.Shown).Where(d => d.IsVisible).Select(d => d.Text).ToList();
 
         // The list's rows as a renderer builds them.
         private static List<View> Cells(Session session) =>
             Session.All<ListView>(session.Shown).First().TemplatedItems.Select(cell => ((ViewCell)cell).View).ToList();
 
         private static List<string> Titles(Session session) =>
-            Cells(session).Select(view => view is ListItem item ? item.Title : ((DraneNix)view).Text).ToList();
+            Cells(session).Select(view => view is ListItem item ? item.Title : ((ImageTextButton)view).Text).ToList();
 
         // The alpha of the last painting at a point given as fractions of the canvas.
         private static byte Alpha(SKCanvasView canvas, double x, double y)

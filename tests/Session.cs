@@ -134,10 +134,10 @@ namespace MarketingMobileApp.Tests
 
         public void Tap(string text)
         {
-            var drane = All<DraneNix>(Shown).FirstOrDefault(d => d.Text == text && d.IsVisible);
-            if (drane != null)
+            var imageTextButton = All<ImageTextButton>(Shown).FirstOrDefault(d => d.Text == text && d.IsVisible);
+            if (imageTextButton != null)
             {
-                var gestures = (GestureControl)drane.Content;
+                var gestures = (GestureControl)imageTextButton.Content;
                 ((TapGestureRecognizer)gestures.GestureRecognizers[0]).SendTapped(gestures);
             }
             else

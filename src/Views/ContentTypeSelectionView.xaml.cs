@@ -32,11 +32,11 @@ namespace MarketingMobileApp.Views
             this.BindingContext = viewModel = new ContentTypeSelectionViewModel(vocation);
         }
 
-		private async void DraneNix_Click(object sender, EventArgs e)
+		private async void ImageTextButton_Click(object sender, EventArgs e)
         {
             // Tag is bound to the content type string itself, so it doubles as the kind passed to
             // the asset list.
-            await Navigation.PushAsync(new AssetSelectionView(viewModel.Vocation, (sender as DraneNix).Tag as string));
+            await Navigation.PushAsync(new AssetSelectionView(viewModel.Vocation, (sender as ImageTextButton).Tag as string));
         }
 
 		private async void DownloadAssets(object sender, EventArgs e)

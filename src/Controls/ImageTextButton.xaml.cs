@@ -9,7 +9,7 @@ using Xamarin.Forms.Xaml;
 namespace MarketingMobileApp.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class DraneNix : ContentView
+    public partial class ImageTextButton : ContentView
     {
         #region "Properties"
 
@@ -18,63 +18,63 @@ namespace MarketingMobileApp.Controls
         /// never pushes its default to the inner views. The Image, Label and FlexLayout keep their
         /// XAML values until a property is assigned.
         /// </summary>
-        public static BindableProperty ImageProperty = BindableProperty.Create("Image", typeof(string), typeof(DraneNix), string.Empty, BindingMode.OneWay, null, ImagePropertyChanged);
+        public static BindableProperty ImageProperty = BindableProperty.Create("Image", typeof(string), typeof(ImageTextButton), string.Empty, BindingMode.OneWay, null, ImagePropertyChanged);
         public string Image
         {
             get { return (string)GetValue(ImageProperty); }
             set { SetValue(ImageProperty, value); }
         }
 
-        public static BindableProperty ImageSizeProperty = BindableProperty.Create("ImageSize", typeof(double), typeof(DraneNix), (double)14, BindingMode.OneWay, null, ImageSizeChanged);
+        public static BindableProperty ImageSizeProperty = BindableProperty.Create("ImageSize", typeof(double), typeof(ImageTextButton), (double)14, BindingMode.OneWay, null, ImageSizeChanged);
         public double ImageSize
         {
             get { return (double)GetValue(ImageSizeProperty); }
             set { SetValue(ImageSizeProperty, value); }
         }
 
-        public static BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(DraneNix), string.Empty, BindingMode.OneWay, null, TextPropertyChanged);
+        public static BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(ImageTextButton), string.Empty, BindingMode.OneWay, null, TextPropertyChanged);
         public string Text
         {
             get { return (string)GetValue(TextProperty); }
             set { SetValue(TextProperty, value); }
         }
 
-        public static BindableProperty FormattedTextProperty = BindableProperty.Create("FormattedText", typeof(FormattedString), typeof(DraneNix), null, BindingMode.OneWay, null, FormattedTextChanged);
+        public static BindableProperty FormattedTextProperty = BindableProperty.Create("FormattedText", typeof(FormattedString), typeof(ImageTextButton), null, BindingMode.OneWay, null, FormattedTextChanged);
         public FormattedString FormattedText
         {
             get { return (FormattedString)GetValue(FormattedTextProperty); }
             set { SetValue(FormattedTextProperty, value); }
         }
 
-        public static BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(DraneNix), Helpers.CynonoColors.Red, BindingMode.OneWay, null, TextColorChanged);
+        public static BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(ImageTextButton), Helpers.CynonoColors.Red, BindingMode.OneWay, null, TextColorChanged);
         public Color TextColor
         {
             get { return (Color)GetValue(TextColorProperty); }
             set { SetValue(TextColorProperty, value); }
         }
 
-        public static BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(DraneNix), (double)14, BindingMode.OneWay, null, FontSizeChanged);
+        public static BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(ImageTextButton), (double)14, BindingMode.OneWay, null, FontSizeChanged);
         public double FontSize
         {
             get { return (double)GetValue(FontSizeProperty); }
             set { SetValue(FontSizeProperty, value); }
         }
 
-        public static BindableProperty TextMarginProperty = BindableProperty.Create("TextMargin", typeof(Thickness), typeof(DraneNix), new Thickness(0), BindingMode.OneWay, null, TextMarginChanged);
+        public static BindableProperty TextMarginProperty = BindableProperty.Create("TextMargin", typeof(Thickness), typeof(ImageTextButton), new Thickness(0), BindingMode.OneWay, null, TextMarginChanged);
         public Thickness TextMargin
         {
             get { return (Thickness)GetValue(TextMarginProperty); }
             set { SetValue(TextMarginProperty, value); }
         }
         
-        public static BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create("HorizontalTextAlignment", typeof(TextAlignment), typeof(DraneNix), TextAlignment.Start, BindingMode.OneWay, null, HorizontalTextAlignmentPropertyChanged);
+        public static BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create("HorizontalTextAlignment", typeof(TextAlignment), typeof(ImageTextButton), TextAlignment.Start, BindingMode.OneWay, null, HorizontalTextAlignmentPropertyChanged);
         public TextAlignment HorizontalTextAlignment
         {
             get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
             set { SetValue(HorizontalTextAlignmentProperty, value); }
         }
 
-        public static BindableProperty TextPositionProperty = BindableProperty.Create("TextPosition", typeof(TextPosition), typeof(DraneNix), TextPosition.Start, BindingMode.OneWay, null, TextPositionChanged);
+        public static BindableProperty TextPositionProperty = BindableProperty.Create("TextPosition", typeof(TextPosition), typeof(ImageTextButton), TextPosition.Start, BindingMode.OneWay, null, TextPositionChanged);
         public TextPosition TextPosition
         {
             get { return (TextPosition)GetValue(TextPositionProperty); }
@@ -85,7 +85,7 @@ namespace MarketingMobileApp.Controls
         /// Sets the flex direction: Column stacks text and image vertically, Row places them side
         /// by side.
         /// </summary>
-        public static BindableProperty OrientationProperty = BindableProperty.Create("Orientation", typeof(FlexDirection), typeof(DraneNix), FlexDirection.Column, BindingMode.OneWay, null, OrientationChanged);
+        public static BindableProperty OrientationProperty = BindableProperty.Create("Orientation", typeof(FlexDirection), typeof(ImageTextButton), FlexDirection.Column, BindingMode.OneWay, null, OrientationChanged);
         public FlexDirection Orientation
         {
             get { return (FlexDirection)GetValue(OrientationProperty); }
@@ -96,7 +96,7 @@ namespace MarketingMobileApp.Controls
         /// Controls how leftover space in the flex layout is spread between and around the text and
         /// the image.
         /// </summary>
-        public static BindableProperty ContentSpacingProperty = BindableProperty.Create("ContentSpacing", typeof(FlexJustify), typeof(DraneNix), FlexJustify.Start, BindingMode.OneWay, null, ContentSpacingChanged);
+        public static BindableProperty ContentSpacingProperty = BindableProperty.Create("ContentSpacing", typeof(FlexJustify), typeof(ImageTextButton), FlexJustify.Start, BindingMode.OneWay, null, ContentSpacingChanged);
         public FlexJustify ContentSpacing
         {
             get { return (FlexJustify)GetValue(ContentSpacingProperty); }
@@ -107,7 +107,7 @@ namespace MarketingMobileApp.Controls
         /// Not read by the control. It carries caller data, for example to tell buttons apart in a
         /// shared Click handler.
         /// </summary>
-        public static BindableProperty TagProperty = BindableProperty.Create("Tag", typeof(object), typeof(DraneNix), null, BindingMode.OneWay);
+        public static BindableProperty TagProperty = BindableProperty.Create("Tag", typeof(object), typeof(ImageTextButton), null, BindingMode.OneWay);
         public object Tag
         {
             get { return GetValue(TagProperty); }
@@ -117,28 +117,28 @@ namespace MarketingMobileApp.Controls
         /// <summary>
         /// Turning this off only disables the pressed highlight. Click and Command still fire.
         /// </summary>
-        public static BindableProperty ShowTouchProperty = BindableProperty.Create("ShowTouch", typeof(bool), typeof(DraneNix), true, BindingMode.OneWay);
+        public static BindableProperty ShowTouchProperty = BindableProperty.Create("ShowTouch", typeof(bool), typeof(ImageTextButton), true, BindingMode.OneWay);
         public bool ShowTouch
         {
             get { return (bool)GetValue(ShowTouchProperty); }
             set { SetValue(ShowTouchProperty, value); }
         }
 
-        public static BindableProperty PressedTextColorProperty = BindableProperty.Create("PressedTextColor", typeof(Color), typeof(DraneNix), Color.White, BindingMode.OneWay);
+        public static BindableProperty PressedTextColorProperty = BindableProperty.Create("PressedTextColor", typeof(Color), typeof(ImageTextButton), Color.White, BindingMode.OneWay);
         public Color PressedTextColor
         {
             get { return (Color)GetValue(PressedTextColorProperty); }
             set { SetValue(PressedTextColorProperty, value); }
         }
 
-        public static BindableProperty PressedBackgroundColorProperty = BindableProperty.Create("PressedBackgroundColor", typeof(Color), typeof(DraneNix), Helpers.CynonoColors.Red, BindingMode.OneWay);
+        public static BindableProperty PressedBackgroundColorProperty = BindableProperty.Create("PressedBackgroundColor", typeof(Color), typeof(ImageTextButton), Helpers.CynonoColors.Red, BindingMode.OneWay);
         public Color PressedBackgroundColor
         {
             get { return (Color)GetValue(PressedBackgroundColorProperty); }
             set { SetValue(PressedBackgroundColorProperty, value); }
         }
 
-        public static BindableProperty PressedImageProperty = BindableProperty.Create("PressedImage", typeof(string), typeof(DraneNix), string.Empty, BindingMode.OneWay);
+        public static BindableProperty PressedImageProperty = BindableProperty.Create("PressedImage", typeof(string), typeof(ImageTextButton), string.Empty, BindingMode.OneWay);
         public string PressedImage
         {
             get { return (string)GetValue(PressedImageProperty); }
@@ -168,7 +168,7 @@ namespace MarketingMobileApp.Controls
 
         #endregion
 
-        public DraneNix()
+        public ImageTextButton()
         {
             InitializeComponent();
 
@@ -237,7 +237,7 @@ namespace MarketingMobileApp.Controls
         #region "Property Changed"
         private static void ImagePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.ImageView.Source = (string)newValue;
@@ -246,7 +246,7 @@ namespace MarketingMobileApp.Controls
 
         private static void ImageSizeChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 // Only the height is driven; with AspectFit the width follows the image's aspect
@@ -257,7 +257,7 @@ namespace MarketingMobileApp.Controls
 
         private static void TextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.TextView.Text = (string)newValue;
@@ -266,7 +266,7 @@ namespace MarketingMobileApp.Controls
 
         private static void FormattedTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 // Text and FormattedText both feed the same label, so whichever was set last is
@@ -277,7 +277,7 @@ namespace MarketingMobileApp.Controls
 
         private static void TextColorChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             // TextView is created by InitializeComponent. The extra null check covers a colour
             // change arriving before it exists.
             if (box != null && box.TextView != null)
@@ -288,7 +288,7 @@ namespace MarketingMobileApp.Controls
 
         private static void FontSizeChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.TextView.FontSize = (double)newValue;
@@ -297,7 +297,7 @@ namespace MarketingMobileApp.Controls
 
         private static void TextMarginChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.TextView.Margin = (Thickness)newValue;
@@ -306,7 +306,7 @@ namespace MarketingMobileApp.Controls
 
         private static void HorizontalTextAlignmentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.TextView.HorizontalTextAlignment = (TextAlignment)newValue;
@@ -319,7 +319,7 @@ namespace MarketingMobileApp.Controls
 
         private static void TextPositionChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 TextPosition position = (TextPosition)newValue;
@@ -331,7 +331,7 @@ namespace MarketingMobileApp.Controls
 
         private static void OrientationChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.ContentLayout.Direction = (FlexDirection)newValue;
@@ -340,7 +340,7 @@ namespace MarketingMobileApp.Controls
 
         private static void ContentSpacingChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var box = bindable as DraneNix;
+            var box = bindable as ImageTextButton;
             if (box != null)
             {
                 box.ContentLayout.JustifyContent = (FlexJustify)newValue;
