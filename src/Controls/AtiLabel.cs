@@ -9,7 +9,7 @@ namespace MarketingMobileApp.Controls
     {
         public static BindableProperty FitToSizeProperty = BindableProperty.Create("FitToSize",
                                                                                    typeof (bool),
-                                                                                   typeof (ImageTextButton),
+                                                                                   typeof (AtiLabel),
                                                                                    defaultValue: false);
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace MarketingMobileApp.Controls
         /// </summary>
         public static BindableProperty MaxFontSizeProperty = BindableProperty.Create("MaxFontSize",
                                                                                      typeof (double),
-                                                                                     typeof (ImageTextButton),
+                                                                                     typeof (AtiLabel),
                                                                                      defaultValue: 14d);
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace MarketingMobileApp.Controls
         /// </summary>
         public static BindableProperty MinFontSizeProperty = BindableProperty.Create("MinFontSize",
                                                                                      typeof (double),
-                                                                                     typeof (ImageTextButton),
+                                                                                     typeof (AtiLabel),
                                                                                      defaultValue: 14d);
 
         public bool FitToSize

@@ -12,7 +12,7 @@ namespace MarketingMobileApp.Controls
     {
         public static BindableProperty
             BackgroundImageProperty = BindableProperty.Create(
-                "BackgorundImageSource",
+                "BackgroundImageSource",
                 typeof(string),
                 typeof(BannerControl),
                 String.Empty,

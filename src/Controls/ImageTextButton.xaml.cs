@@ -146,7 +146,7 @@ namespace MarketingMobileApp.Controls
         }
     #endregion
     #region "Commands"
-    public static readonly BindableProperty CommandProperty = BindableProperty.Create(propertyName: "Command", returnType: typeof(ICommand), declaringType: typeof(ImageButton), defaultValue: default(ICommand));
+    public static readonly BindableProperty CommandProperty = BindableProperty.Create(propertyName: "Command", returnType: typeof(ICommand), declaringType: typeof(ImageTextButton), defaultValue: default(ICommand));
 
         public ICommand Command
         {
@@ -154,7 +154,7 @@ namespace MarketingMobileApp.Controls
             set { SetValue(CommandProperty, value); }
         }
 
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(propertyName: "CommandParameter", returnType: typeof(object), declaringType: typeof(ImageButton), defaultValue: default(object));
+        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(propertyName: "CommandParameter", returnType: typeof(object), declaringType: typeof(ImageTextButton), defaultValue: default(object));
 
         public object CommandParameter
         {
