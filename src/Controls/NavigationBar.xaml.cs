@@ -42,10 +42,10 @@ namespace MarketingMobileApp.Controls
 
             ChangeRightNavigationButton(NavigationBarRightButtonType.HomeButton);
 
-            SetLanaguagePicker();
+            SetLanguagePicker();
         }
 
-        public void SetLanaguagePicker()
+        public void SetLanguagePicker()
         {
             // Throws if the saved language value matches none of the three entries, because First
             // has no default. Setting SelectedIndex here raises Picker_SelectedIndexChanged, which

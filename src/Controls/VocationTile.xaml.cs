@@ -25,7 +25,7 @@ namespace MarketingMobileApp.Controls
                 StyleId = vocation.Name + "-HomePageTile";
         }
 
-        void GridTapGestureRecognizer_OnTapped(object sender, EventArgs e)
+        void TileButton_Click(object sender, EventArgs e)
         {
             var vocation = BindingContext as Vocation;
 

@@ -80,13 +80,13 @@ namespace MarketingMobileApp.Models
             }
         }
 
-        public static VehicleWeightRatingRange GetVehicleWeightRatingRange(Option torqueOption)
+        public static VehicleWeightRatingRange GetVehicleWeightRatingRange(Option weightOption)
         {
             if (RatingsRanges == null)
             {
                 InitializeRatingRanges(string.Empty);
             }
-            return new VehicleWeightRatingRange(GetRangeIndex(torqueOption, RatingsRanges));
+            return new VehicleWeightRatingRange(GetRangeIndex(weightOption, RatingsRanges));
         }
 
         /// <summary>

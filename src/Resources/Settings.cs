@@ -36,7 +36,7 @@ namespace MarketingMobileApp.Resources
         private static readonly int DaysBetweenUpdatePollingDefault = 7;
 
         private const string MaximumDaysBetweenUpdateKey = "maximum_days_between_updates";
-        private static readonly int MaximumdaysBetweenUpdateDefault = 365;
+        private static readonly int MaximumDaysBetweenUpdateDefault = 365;
 
         private const string PageGutterPercentKey = "page_gutter_percent_key";
         private static readonly double PageGutterPercentDefault = 0.05;
@@ -140,7 +140,7 @@ namespace MarketingMobileApp.Resources
             get
             {
                 // A stored value overrides the 365-day default.
-                return AppSettings.GetValueOrDefault(MaximumDaysBetweenUpdateKey, MaximumdaysBetweenUpdateDefault);
+                return AppSettings.GetValueOrDefault(MaximumDaysBetweenUpdateKey, MaximumDaysBetweenUpdateDefault);
             }
             private set
             {

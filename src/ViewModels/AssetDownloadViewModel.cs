@@ -78,14 +78,14 @@ namespace MarketingMobileApp.ViewModels
             }
         }
 
-        private string selsaDex;
-        public string SelsaDex
+        private string backgroundLogoImage;
+        public string BackgroundLogoImage
         {
-            get { return selsaDex; }
+            get { return backgroundLogoImage; }
             set
             {
-                selsaDex = value;
-                OnPropertyChanged("SelsaDex");
+                backgroundLogoImage = value;
+                OnPropertyChanged("BackgroundLogoImage");
             }
         }
 
@@ -95,7 +95,7 @@ namespace MarketingMobileApp.ViewModels
         /// </summary>
         public AssetDownloadViewModel()
         {
-            SelsaDex = "bg_logo.jpg";
+            BackgroundLogoImage = "bg_logo.jpg";
             DownloadDisclaimer = "Content on this app needs to be downloaded to your device for viewing - please select the vocations from the list below to download what you need. You can always download the information while using the app in the future.";
             Copyright = "Cynono Transmission Inc, Copyight 2015. v1.0";
             StartAppImage = "start_using_app_button.png";

@@ -30,7 +30,7 @@ namespace MarketingMobileApp.Views
             this.BindingContext = new ViewModels.AssetSelectionViewModel(vocation, type);
         }
 
-        async public void AssetListXaml_ItemSelected(object sender, ItemTappedEventArgs itemTappedEventArgs)
+        async public void AssetListView_ItemTapped(object sender, ItemTappedEventArgs itemTappedEventArgs)
         {
             var listView = sender as ListView;
             if (listView != null)

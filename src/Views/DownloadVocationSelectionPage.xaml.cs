@@ -19,7 +19,7 @@ namespace MarketingMobileApp.Views
         public DownloadVocationSelectionPage()
         {
             InitializeComponent();
-            SetLanaguagePicker();
+            SetLanguagePicker();
         }
 
         protected override void OnAppearing()
@@ -36,7 +36,7 @@ namespace MarketingMobileApp.Views
             MessagingCenter.Unsubscribe<object>(this, MessagingCenterConstants.SkipDownloadsBackdoorMessage);
         }
 
-        public void SetLanaguagePicker()
+        public void SetLanguagePicker()
         {
             // First throws if Settings.Language is not one of these codes. Setting SelectedIndex
             // here also raises LanguagePicker_SelectedIndexChanged.

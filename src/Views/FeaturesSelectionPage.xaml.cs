@@ -55,7 +55,7 @@ namespace MarketingMobileApp.Views
             }
         }
 
-        public async void AssetListXaml_ItemSelected(object sender, ItemTappedEventArgs itemTappedEventArgs)
+        public async void AssetListView_ItemTapped(object sender, ItemTappedEventArgs itemTappedEventArgs)
         {
             var listView = sender as ListView;
             // Clearing the selection stops the row from staying highlighted when the user

@@ -201,7 +201,7 @@ namespace MarketingMobileApp.Views
         /// As an async void handler, any exception from PushAsync surfaces on the UI context rather
         /// than to the caller.
         /// </summary>
-        private async void CollectionView_OnItemSelected(object sender, ItemEventArgs<object> e)
+        private async void GridViewControl_OnItemSelected(object sender, ItemEventArgs<object> e)
         {
             CynonoAnalytics.TrackEvent(
                 "Interactive",

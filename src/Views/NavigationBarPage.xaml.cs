@@ -47,7 +47,7 @@ namespace MarketingMobileApp.Views
         {
             base.OnAppearing();
 
-            CurrentNavigationBar.SetLanaguagePicker();
+            CurrentNavigationBar.SetLanguagePicker();
         }
 
         public void RefreshPage(object sender, EventArgs eventArgs)

@@ -157,24 +157,24 @@ namespace MarketingMobileApp.Views
 
             // Energy has an extra asset-type level that other vocations lack, so advance one extra level
             // before creating the next view model.
-            var lateralViewModel = ratingViewModel;
+            var currentViewModel = ratingViewModel;
             if (ratingViewModel.Vocation == Vocation.Energy && ratingViewModel is TorqueSelectionViewModel)
             {
                 // Energy runs the factory twice. The first call turns the torque step into a
                 // weight step using the same tapped selection, and the general call below then
                 // advances from that weight step.
-                var arbitraryViewModel = CreateNextDelegates[ratingViewModel.GetType()](lateralViewModel, selection);
-                LoadViewModelOptions(lateralViewModel, arbitraryViewModel);
+                var weightViewModel = CreateNextDelegates[ratingViewModel.GetType()](currentViewModel, selection);
+                LoadViewModelOptions(currentViewModel, weightViewModel);
                 // Only the local is replaced, so the lookup on the next line is keyed by the
                 // weight step's type while the page keeps its torque step for a later tap.
-                lateralViewModel = arbitraryViewModel;
+                currentViewModel = weightViewModel;
             }
 
             // The dictionary is keyed by the exact runtime type, so a subclass of a mapped view
             // model throws KeyNotFoundException. A type with no entry, such as a terminal view
             // model, also throws.
-            var nextViewModel = CreateNextDelegates[lateralViewModel.GetType()](lateralViewModel, selection);
-            LoadViewModelOptions(lateralViewModel, nextViewModel);
+            var nextViewModel = CreateNextDelegates[currentViewModel.GetType()](currentViewModel, selection);
+            LoadViewModelOptions(currentViewModel, nextViewModel);
 
             // the previous operation should tell us its terminal, so actions should be one of:
             // 1) If it's a final rating page, go to it

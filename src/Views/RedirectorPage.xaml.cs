@@ -41,14 +41,14 @@ namespace MarketingMobileApp.Views
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
-        async void RatingInfoListXaml_OnItemTapped(object sender, ItemTappedEventArgs e)
+        async void OptionListXaml_OnItemTapped(object sender, ItemTappedEventArgs e)
         {
             var item = e.Item as RedirectOptionViewModel;
             if (item == null)
             {
                 // Only RedirectOptionViewModel items are expected; a null or other item type stops
                 // here before any navigation.
-                throw new InvalidOperationException("OnItemTapped did not receive a RatingsListItemViewModel instance");
+                throw new InvalidOperationException("OnItemTapped did not receive a RedirectOptionViewModel instance");
             }
             // Exact, case-sensitive match on the shown label text; any other item, including a
             // relabelled "greater than" option, falls through to the School Bus branch.
