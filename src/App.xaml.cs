@@ -9,6 +9,7 @@ using MarketingMobileApp.UpdateService;
 using MarketingMobileApp.Views;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -55,8 +56,7 @@ namespace MarketingMobileApp
             }
             else
             {
-                RootTabbedPage rootTabbedPage = new RootTabbedPage();
-                MainPage = rootTabbedPage;
+                MainPage = new RootTabbedPage();
             }
 
             BackgroundUpdateService.RegisterSingleton();
@@ -122,7 +122,7 @@ namespace MarketingMobileApp
 
         private void DisplayLoadingScreen()
         {
-            Analytics.CynonoAnalytics.TrackEvent("Loading", "Began", "App - Displaying Loading Screen");
+            CynonoAnalytics.TrackEvent("Loading", "Began", "App - Displaying Loading Screen");
 
             // MainPage is set on the main thread because callers may run on a background thread.
             Device.BeginInvokeOnMainThread(() =>
@@ -133,7 +133,7 @@ namespace MarketingMobileApp
 
         private void RemoveLoadingScreen()
         {
-            Analytics.CynonoAnalytics.TrackEvent("Loading", "End", "App - Removing Loading Screen");
+            CynonoAnalytics.TrackEvent("Loading", "End", "App - Removing Loading Screen");
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -190,7 +190,7 @@ namespace MarketingMobileApp
 
                         if (completeMessage.Status == ContentUpdateStatus.NetworkFailure)
                         {
-                            CynonoAnalytics.TrackEvent("Download", "Failed", "App - Network Failure During Download", new System.Collections.Generic.Dictionary<string, string>
+                            CynonoAnalytics.TrackEvent("Download", "Failed", "App - Network Failure During Download", new Dictionary<string, string>
                             {
                                 { "Title", Strings.UpdateContentNetworkFailedTitle },
                                 { "Messsage", Strings.UpdateContentNetworkFailed }
@@ -201,7 +201,7 @@ namespace MarketingMobileApp
 
                         if (completeMessage.Status == ContentUpdateStatus.Success)
                         {
-                            Analytics.CynonoAnalytics.TrackEvent("Download", "Success", "App - Download Success!!!");
+                            CynonoAnalytics.TrackEvent("Download", "Success", "App - Download Success!!!");
                         }
 
                         // Only a forced request clears the flag, so prompted polls are handled
@@ -216,7 +216,7 @@ namespace MarketingMobileApp
                         this.RemoveLoadingScreen();
                     });
 
-                Analytics.CynonoAnalytics.TrackEvent("Download", "In Progess", "App - Downloading");
+                CynonoAnalytics.TrackEvent("Download", "In Progess", "App - Downloading");
 
                 MessagingCenter.Send<App, BeginContentUpdateDownloadMessage>(this, MessagingCenterConstants.BeginDownloadContentUpdatesMessage, new BeginContentUpdateDownloadMessage()
                 {
@@ -258,15 +258,15 @@ namespace MarketingMobileApp
                     // Ratings are keyed by vocation display name. For example, ratings for
                     // vocations "A", "A" and "B" give two entries: "A" with two ratings and "B"
                     // with one.
-                    RatingsAccess.AllRatings = JsonConvert.DeserializeObject<System.Collections.Generic.List<Models.Rating>>(jsonData).GroupBy(
+                    RatingsAccess.AllRatings = JsonConvert.DeserializeObject<List<Rating>>(jsonData).GroupBy(
                         r => r.Vocation.DisplayName
-                    ).ToDictionary(group => group.Key, group => (System.Collections.Generic.IList<Models.Rating>)group.ToList());
+                    ).ToDictionary(group => group.Key, group => (IList<Rating>)group.ToList());
                 }
             }
             catch (Exception e)
             {
                 // Failure is only logged and AllRatings is left as it was.
-                CynonoAnalytics.TrackError(e, false, new System.Collections.Generic.Dictionary<string, string>
+                CynonoAnalytics.TrackError(e, false, new Dictionary<string, string>
                 {
                     { "Method", "PopulateAllRatings" },
                     { "Unable to Load Ratings", "Unable to load ratings, will cause crash if user navigates to ratings." }

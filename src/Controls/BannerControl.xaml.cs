@@ -217,8 +217,8 @@ namespace MarketingMobileApp.Controls
 
             // CanvasSize is in surface pixels, not layout units, so the path matches the drawable
             // area at any screen density.
-            float height = (float)BlueBarBackground.CanvasSize.Height;
-            float width = (float)BlueBarBackground.CanvasSize.Width;
+            float height = BlueBarBackground.CanvasSize.Height;
+            float width = BlueBarBackground.CanvasSize.Width;
             // Worked example: tan(71°) ≈ 2.904, so with width 300 and height 60 the offset is 300
             // − 60 / 2.904 ≈ 279.3. The top edge is shorter than the bottom one, giving a right
             // edge that leans 71° from horizontal.
@@ -243,8 +243,8 @@ namespace MarketingMobileApp.Controls
                 Color = CynonoColors.TransparentRed.ToSKColor()
             };
 
-            var height = (float)RedBarBackground.CanvasSize.Height;
-            var width = (float)RedBarBackground.CanvasSize.Width;
+            var height = RedBarBackground.CanvasSize.Height;
+            var width = RedBarBackground.CanvasSize.Width;
             // Same 71° angle as the blue bar, so the two slanted edges run parallel. Worked
             // example: with height 40 the bottom-left corner is inset 40 / 2.904 ≈ 13.8 pixels.
             var offset = (float)(height / Math.Tan(71 * (Math.PI / 180)));

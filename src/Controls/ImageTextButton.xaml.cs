@@ -25,7 +25,7 @@ namespace MarketingMobileApp.Controls
             set { SetValue(ImageProperty, value); }
         }
 
-        public static BindableProperty ImageSizeProperty = BindableProperty.Create("ImageSize", typeof(double), typeof(ImageTextButton), (double)14, BindingMode.OneWay, null, ImageSizeChanged);
+        public static BindableProperty ImageSizeProperty = BindableProperty.Create("ImageSize", typeof(double), typeof(ImageTextButton), 14d, BindingMode.OneWay, null, ImageSizeChanged);
         public double ImageSize
         {
             get { return (double)GetValue(ImageSizeProperty); }
@@ -53,7 +53,7 @@ namespace MarketingMobileApp.Controls
             set { SetValue(TextColorProperty, value); }
         }
 
-        public static BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(ImageTextButton), (double)14, BindingMode.OneWay, null, FontSizeChanged);
+        public static BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(ImageTextButton), 14d, BindingMode.OneWay, null, FontSizeChanged);
         public double FontSize
         {
             get { return (double)GetValue(FontSizeProperty); }

@@ -19,7 +19,7 @@ namespace MarketingMobileApp.Controls
             .Where(md => md.Source.OriginalString.Contains("Resources/FontSizes.xaml"))
             .FirstOrDefault();
 
-        private readonly OnIdiom<double> ContentFontSize = (OnIdiom<double>)Font[$"ContentFontSize"];
+        private readonly OnIdiom<double> ContentFontSize = (OnIdiom<double>)Font["ContentFontSize"];
 
         public ModalShareControl()
         {

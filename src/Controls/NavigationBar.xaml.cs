@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MarketingMobileApp.Enums;
+using MarketingMobileApp.Resources;
 using MarketingMobileApp.Views;
 using Xamarin.Forms;
 
@@ -50,7 +51,7 @@ namespace MarketingMobileApp.Controls
             // Throws if the saved language value matches none of the three entries, because First
             // has no default. Setting SelectedIndex here raises Picker_SelectedIndexChanged, which
             // writes the same value back to the settings.
-            LanguagePicker.SelectedIndex = Languages.IndexOf(Languages.First(l => l.Value == MarketingMobileApp.Resources.Settings.Language));            
+            LanguagePicker.SelectedIndex = Languages.IndexOf(Languages.First(l => l.Value == Settings.Language));            
         }
 
         private void RightNavigation_OnTapped(object sender, EventArgs e)
@@ -119,7 +120,7 @@ namespace MarketingMobileApp.Controls
         {
             // The index can be -1 when the picker has no selection; clamping it to 0 falls back to
             // English instead of indexing out of range.
-            MarketingMobileApp.Resources.Settings.Language = Languages[Math.Max(LanguagePicker.SelectedIndex, 0)].Value;
+            Settings.Language = Languages[Math.Max(LanguagePicker.SelectedIndex, 0)].Value;
             OnLanguageChanged?.Invoke(sender, e);
         }        
     }

@@ -48,7 +48,7 @@ namespace MarketingMobileApp.Enums
         {
             // A missing model, a null name or the placeholder name throws instead of returning
             // Unassigned.
-            if (model == null || model.DisplayName == null || model.DisplayName == MarketingMobileApp.Strings.DefaultRatingValue)
+            if (model == null || model.DisplayName == null || model.DisplayName == Strings.DefaultRatingValue)
             {
                 throw new ArgumentNullException("model");
             }

@@ -31,10 +31,6 @@ namespace MarketingMobileApp.Models
             }
         }
 
-        static TorqueRatingRange()
-        {
-        }
-
         private TorqueRatingRange(int rangeId) : base(rangeId)
         {
         }

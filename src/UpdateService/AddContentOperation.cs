@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -41,7 +42,7 @@ namespace MarketingMobileApp.UpdateService
                     // Favourites pointing at the replaced file are moved to the new record's Id
                     // before the old record is deleted. This keeps them linked across a
                     // replacement. Save must therefore run first, so the new Id is assigned.
-                    var favoritesWithOldIdResults = localStorage.GetAll<Favorite>().ToList().Where(f =>
+                    var favoritesWithOldIdResults = localStorage.GetAll<Favorite>().Where(f =>
                         f.MediaFileId == SavedMediaFile.Id).ToList();
 
                     if (favoritesWithOldIdResults.Any())
@@ -58,7 +59,7 @@ namespace MarketingMobileApp.UpdateService
             }
             catch (Exception e)
             {
-                CynonoAnalytics.TrackError(e, true, new System.Collections.Generic.Dictionary<string, string>
+                CynonoAnalytics.TrackError(e, true, new Dictionary<string, string>
                     {{"Class", "AddContentOperation"}, {"Method", "PerformOperationAsync"}});
             }
         }

@@ -68,7 +68,7 @@ namespace MarketingMobileApp.UpdateService
             }
             catch (ContentSourceException ex)
             {
-                CynonoAnalytics.TrackError(ex, true, new System.Collections.Generic.Dictionary<string, string>
+                CynonoAnalytics.TrackError(ex, true, new Dictionary<string, string>
                     {{"Class", "ContentUpdateService"}, {"Method", "EvaluateDirectoryDifferencesAsync"}});
                 // A source failure here aborts the whole evaluation. Otherwise all unseen feature
                 // files would be scheduled for deletion.

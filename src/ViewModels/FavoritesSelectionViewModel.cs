@@ -77,11 +77,11 @@ namespace MarketingMobileApp.ViewModels
             AvailableFavorites.Clear();
             using (var db = new LocalDatabase())
             {
-                var favorites = from favorite in db.GetAll<Models.Favorite>().ToList()
+                var favorites = from favorite in db.GetAll<Models.Favorite>()
                                 where favorite.Vocation == SelectedVocation.Name
                                 select favorite;
 
-                (from favorite in favorites.ToList().OrderByDescending(f => f.AddedTimeStamp)
+                (from favorite in favorites.OrderByDescending(f => f.AddedTimeStamp)
                 select new SelectableFavoriteViewModel
                 {
                     Name = favorite.DisplayName,

@@ -1,5 +1,6 @@
 using MarketingMobileApp.Models;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
@@ -64,7 +65,7 @@ namespace MarketingMobileApp.ViewModels
         /// Reflects over every Rating property except the excluded names and casts each to Option,
         /// so every remaining property must be an Option or the cast throws.
         /// </summary>
-        public System.Collections.Generic.List<Option> RatingToList()
+        public List<Option> RatingToList()
         {
             var props = typeof(Rating).GetRuntimeProperties().ToArray();
             // Properties left out here are either not Option-typed, are shown elsewhere (Model
@@ -129,8 +130,7 @@ namespace MarketingMobileApp.ViewModels
 
         public string RenderRatingToHtml()
         {
-            string temp = RenderRatingToPlainText("<br/>");
-            return string.Format("<html><body>{0}</body></html>", temp);
+            return string.Format("<html><body>{0}</body></html>", RenderRatingToPlainText("<br/>"));
         }
     }
 }

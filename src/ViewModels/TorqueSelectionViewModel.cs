@@ -32,7 +32,7 @@ namespace MarketingMobileApp.ViewModels
 
             if (IsGvwStrict)
             {
-                matchingVehicleRatings = RemoveRatingsOutsideGvwClassification(matchingVehicleRatings.ToList());
+                matchingVehicleRatings = RemoveRatingsOutsideGvwClassification(matchingVehicleRatings);
             }
 
             MatchingRatings = matchingVehicleRatings;

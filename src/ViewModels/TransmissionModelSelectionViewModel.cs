@@ -38,7 +38,7 @@ namespace MarketingMobileApp.ViewModels
 
             if (IsGvwStrict)
             {
-                matchingRatingsBasedOnCriteria = RemoveRatingsOutsideGvwClassification(matchingRatingsBasedOnCriteria.ToList());
+                matchingRatingsBasedOnCriteria = RemoveRatingsOutsideGvwClassification(matchingRatingsBasedOnCriteria);
             }
 
             MatchingRatings = matchingRatingsBasedOnCriteria;

@@ -46,7 +46,7 @@ namespace MarketingMobileApp.ViewModels
 
             if (IsGvwStrict)
             {
-                matchingRatings = RemoveRatingsOutsideGvwClassification(matchingRatings.ToList());
+                matchingRatings = RemoveRatingsOutsideGvwClassification(matchingRatings);
             }
 
             MatchingRatings = matchingRatings;

@@ -105,7 +105,6 @@ namespace MarketingMobileApp.Views
 				// The match is by vocation, type, file name, display name and language rather than
 				// Id; null is returned when no record matches.
 				return localDb.GetAll<MediaFile>()
-					.ToList()
 					.Where(file =>
 						file.VocationName == original.VocationName &&
 						file.ContentType == original.ContentType &&

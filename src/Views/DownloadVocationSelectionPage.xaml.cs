@@ -52,7 +52,7 @@ namespace MarketingMobileApp.Views
         void SkipDownload(object sender)
         {
             // Zero marks the content as updated just now.
-            StartTrackingVocations(TimeSpan.FromDays(0));
+            StartTrackingVocations(TimeSpan.Zero);
             // Unsubscribes right away so a repeated message cannot start tracking twice.
             MessagingCenter.Unsubscribe<object>(this, MessagingCenterConstants.SkipDownloadsBackdoorMessage);
         }
@@ -68,7 +68,7 @@ namespace MarketingMobileApp.Views
         {
             var vocations = VocationPickerControl.GetSelectedVocations();
 
-            CynonoAnalytics.TrackEvent("Tracking", "Item Count", $"Download Selected Vocations");
+            CynonoAnalytics.TrackEvent("Tracking", "Item Count", "Download Selected Vocations");
 
             foreach (var vocation in vocations)
                 vocation.StartTracking();

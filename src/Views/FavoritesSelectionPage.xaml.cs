@@ -8,7 +8,6 @@ using MarketingMobileApp.UpdateService;
 using MarketingMobileApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Extensions = MarketingMobileApp.UpdateService.Extensions;
 
 namespace MarketingMobileApp.Views
 {

@@ -62,7 +62,7 @@ namespace MarketingMobileApp.Views
             // navigates back.
             if (listView != null)
                 listView.SelectedItem = null;
-            var selectedFile = (Models.MediaFile)itemTappedEventArgs.Item;
+            var selectedFile = (MediaFile)itemTappedEventArgs.Item;
 
             CynonoAnalytics.TrackEvent("Interaction", "Item Selection", "FeaturesSelectionPage - Selected MediaFile Asset", null);
 
@@ -70,8 +70,7 @@ namespace MarketingMobileApp.Views
             // non-video files on iOS open directly in the viewer.
             if (selectedFile.IsVideo() || Device.RuntimePlatform != Device.iOS)
             {
-                var assetSelecionActionPage = new AssetActionsPage(selectedFile);
-                await Navigation.PushAsync(assetSelecionActionPage);
+                await Navigation.PushAsync(new AssetActionsPage(selectedFile));
             }
             else
             {

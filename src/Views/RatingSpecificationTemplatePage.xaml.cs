@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Xamarin.Forms;
@@ -21,7 +22,7 @@ namespace MarketingMobileApp.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RatingSpecificationTemplatePage : NavigationBarPage
     {
-        private static readonly System.Collections.Generic.Dictionary<Type, ViewModelFactory> CreateNextDelegates;
+        private static readonly Dictionary<Type, ViewModelFactory> CreateNextDelegates;
 
         private RatingsSelectionBaseViewModel ratingViewModel;
 
@@ -33,7 +34,7 @@ namespace MarketingMobileApp.Views
             // Each entry maps the current step's view model type to the factory for the step after
             // it. The chain runs vehicle, then torque, then weight, then transmission, then
             // rating. Calculation selection leads straight to a calculation.
-            CreateNextDelegates = new System.Collections.Generic.Dictionary<Type, ViewModelFactory>
+            CreateNextDelegates = new Dictionary<Type, ViewModelFactory>
             {
                 { typeof(VehicleSelectionViewModel), CreateTorqueSelectionViewModel },
                 { typeof(CalculationSelectionViewModel), CreateCalculationViewModel },
@@ -107,9 +108,7 @@ namespace MarketingMobileApp.Views
 
             if (isCalculationFlow)
             {
-                var locator = new SalesAndServiceLocator("Ratings");
-                var uri = new Uri(locator.Url);
-                await Launcher.OpenAsync(uri);
+                await Launcher.OpenAsync(new Uri(new SalesAndServiceLocator("Ratings").Url));
                 return;
             }
             else
@@ -255,14 +254,12 @@ namespace MarketingMobileApp.Views
 
             using (var localDb = new LocalDatabase())
             {
-                var missingAssets = new System.Collections.Generic.List<MediaFile>();
+                var missingAssets = new List<MediaFile>();
                 var items = localDb.GetAll<MediaFile>();
                 foreach (MediaFile asset in items)
                 {
-                    bool? isPdfChecked = await deviceService.DoesDocumentExistAsync(asset);
-                    // A null result means existence could not be determined. Those assets are left
-                    // untouched, and only a definite false marks one as missing.
-                    if (isPdfChecked == false)
+                    var exists = await deviceService.DoesDocumentExistAsync(asset);
+                    if (!exists)
                     {
                         missingAssets.Add(asset);
                     }

@@ -54,9 +54,8 @@ namespace MarketingMobileApp.Views
             // relabelled "greater than" option, falls through to the School Bus branch.
             if (item.DisplayName.Equals("Greater than 33,000 lbs GVW"))
             {
-                //set strict gvw classification if we're measuring agasint a greater than 33,000 lb GVW bus
+                //set strict gvw classification if we're measuring against a greater than 33,000 lb GVW bus
                 var vocation = Vocation.GetVocationByName("City Bus");
-                var tmvm = new VehicleSelectionViewModel(vocation);
                 // The two classification flags are kept mutually exclusive, each branch setting
                 // one true and the other false, so a value left from an earlier tap cannot
                 // survive.
@@ -73,14 +72,13 @@ namespace MarketingMobileApp.Views
             }
             else
             {
-                //set strict gvw classification if we're measuring agasint a less than 33,000 lb GVW bus
+                //set strict gvw classification if we're measuring against a less than 33,000 lb GVW bus
                 var vocation = Vocation.GetVocationByName("School Bus");
-                var tmvm = new VehicleSelectionViewModel(vocation);
                 nextViewModel.IsGvwStrict = true;
                 nextViewModel.Below33kClassification = true;
                 nextViewModel.Above33kClassification = false;
                 nextViewModel.LoadOptionsWithNewVocation(vocation);
-                await Navigation.PushAsync(new RatingSpecificationTemplatePage(nextViewModel) as Page);
+                await Navigation.PushAsync(new RatingSpecificationTemplatePage(nextViewModel));
             }
         }
 
